@@ -1,0 +1,87 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using HutongGames.Extensions;
+
+using Facebook.MiniJSON;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	/// <summary>
+	/// Reads the last_name field of the "/me" record into storeUserLastName.
+	/// </summary>
+	[ActionCategory("Facebook Actions")]
+	[Tooltip("Require User Loggin with permissions")]
+	public class facebookGetLastName : FsmStateAction
+	{
+		[UIHint(UIHint.Description)]
+		[ActionSection("INFORMATION")]
+		public string infoPreview;
+		[UIHint(UIHint.Variable)]
+		public FsmString storeUserLastName;
+		[ActionSection("EVENTS")]
+		public FsmEvent success;
+		public FsmEvent failed;
+		
+		[UIHint(UIHint.Description)]
+		public string des1 = "Use this only when user is Logged-In successfully";
+		
+		public override void OnEnter()
+		{
+			if (FB.IsLoggedIn) {
+				FB.API("/me", Facebook.HttpMethod.GET, parseUserInfo, null);
+			}else{
+				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+			}
+			
+		}
+		
+		void parseUserInfo (FBResult result){
+			string response;
+			string lastName = null;
+			
+			if (result.Error != null) {
+				response = result.Text;
+			} else {
+				response = result.Text;		
+			}
+			
+			IDictionary dict = Json.Deserialize(response) as IDictionary;
+			
+			
+			// The key must be present in the response, because this line reads it without a check.
+			lastName = dict["last_name"].ToString();	
+			
+			
+			// An error result takes precedence over the parsed value. Success needs both no error
+			// and a name.
+			if (result.Error != null) {
+				Debug.Log ("Error Response:\n" + result.Error);
+				if (failed != null) {
+					Fsm.Event (failed);
+				}
+			} else if (lastName == null) {
+				Debug.Log ("Getting Last Name Failed");
+				if (failed != null) {
+					Fsm.Event (failed);
+				}
+			} else {
+				if (success != null) {
+					Fsm.Event (success);
+				}
+				// Written only on the success path, so a failed lookup leaves the variable's
+				// previous value.
+				storeUserLastName.Value = lastName;
+				infoPreview = lastName;
+			}
+			
+			if (success == null && failed == null) {
+				Finish ();
+			}
+			
+			
+		}
+	}
+}

@@ -1,0 +1,97 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook;
+using HutongGames.PlayMaker;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory("Facebook Actions")]
+	[Tooltip("Require User Loggin with permissions")]
+
+	public class facebookGetMultiFriendsToHashTable : FsmStateAction
+	{
+
+		[CheckForComponentAttribute(typeof(PlayMakerHashTableProxy))]
+		[RequiredField]
+		public FsmOwnerDefault theOwner;
+		
+		private PlayMakerHashTableProxy theHasTable;
+
+		
+		[RequiredField]
+		[ActionSection("EVENTS")]
+		public FsmEvent failed;
+		[RequiredField]
+		public FsmEvent success;
+
+		[UIHint(UIHint.Description)]
+		public string des1 = "Require: Logged-In, public_action, user_friends. Auto parse Name - ID to HashTable in pair";
+		
+		[ActionSection("SETTINGS")]
+		public FsmInt numberOfFriends = 10;
+		
+		[UIHint(UIHint.Description)]
+		public string des2 = "Get friends of all App Users in Friend List. Max 100 results";
+
+		
+		public override void OnEnter()
+		{
+			if(FB.IsLoggedIn)
+			{
+				theHasTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
+				// Only the signed-in branch sends a request, so when signed out neither event
+				// fires and the state waits.
+				FB.API ("/me?fields=id,first_name,friends.limit("+ numberOfFriends.Value +").fields(first_name,id)", HttpMethod.GET, APICallback, null);
+			}
+			else 
+			{
+				UnityEngine.Debug.LogWarning ("This action only can be called after Loggin successfully");
+			}
+		}
+
+		static List<object> friends = null;
+
+		void APICallback (FBResult result)
+		{
+			Util.Log ("APICallback");
+
+			if (result.Error != null) {
+				Util.LogError (result.Error);
+				
+				// On error the request is sent again with a limit of 100 and the same callback, so
+				// a call that keeps failing keeps retrying and never sends the failed event.
+				FB.API ("/me?fields=id,first_name,friends.limit(100).fields(first_name,id)", HttpMethod.GET, APICallback, null);
+				return;
+			}
+			
+			friends = Util.DeserializeJSONFriends (result.Text);
+			
+			var num_friends = Enumerable.Count (friends);
+			
+			for (int i = 0; i < num_friends; i++) 
+			{
+				Dictionary<string,object> temp = (Dictionary<string,object>) friends[i];			
+				Dictionary<string, string> friend = new Dictionary<string, string> ();
+				friend ["id"] = (string) temp ["id"];
+				friend ["first_name"] = (string) temp["first_name"];
+
+				// Add throws on a key that is already there, so two friends with the same first
+				// name, or running the action a second time on the same table, stop the loop
+				// before any event fires.
+				theHasTable.hashTable.Add(friend["first_name"], friend["id"]);
+			}
+
+			// Errors have returned above, so only success can be sent here.
+			if (result.Error == null)
+			{
+				Fsm.Event (success);
+			}
+			else
+			{
+				Fsm.Event (failed);
+			}
+		}
+	}
+}

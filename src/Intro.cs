@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class Intro : MonoBehaviour {
+
+  public GameObject particlesFx1;
+  public GameObject particlesFx2;
+
+  public void StartParticlesFx1()
+  {
+  }
+
+  public void StartParticlesFx2()
+  {
+    // Plays every ParticleSystem under particlesFx2, including ones on nested child objects.
+    foreach (var particles in particlesFx2.GetComponentsInChildren<ParticleSystem>())
+    {
+      particles.Play();
+    }
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Proxy for xARM.
+[ExecuteInEditMode]
+public class xARMProxy : MonoBehaviour {
+}
