@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using DarkTonic.MasterAudio;
 
 public class GameFailed : MonoBehaviour {
 	public UILabel messageLabel;

@@ -3,6 +3,7 @@ using Facebook;
 using Facebook.MiniJSON;
 using System.Collections.Generic;
 using UnityEngine;
+using DarkTonic.MasterAudio;
 
 public class GameSuccess : MonoBehaviour {
 	public UILabel levelNumLabel;
@@ -79,7 +80,7 @@ public class GameSuccess : MonoBehaviour {
 
 	/// <summary>
 	/// When logged out, input is disabled and the share dialog opens only once the listener sees
-	/// Facebook_Logged_In.
+	/// LoggedIn.
 	/// </summary>
 	public void ClickShareButton() {
 		AnalyticsManager.instance.Clicked(MyEnums.Scene.Levels, MyEnums.TrackedButton.FacebookShare);
@@ -122,7 +123,7 @@ public class GameSuccess : MonoBehaviour {
 		}
 
 		// facebook login ready
-		if(status == MyEnums.OnlineStatusEvent.Facebook_Logged_In && gameObject.activeInHierarchy) {
+		if(status == MyEnums.OnlineStatusEvent.LoggedIn && gameObject.activeInHierarchy) {
 			// Unregistered before sharing so later status events do not open the dialog again.
 			OnlineServicesManager.instance.UnregisterEventListener(OnlineStatusChangeListener);
 			ShowShareDialog();

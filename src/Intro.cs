@@ -7,6 +7,10 @@ public class Intro : MonoBehaviour {
 
   public void StartParticlesFx1()
   {
+    foreach (var particles in particlesFx1.GetComponentsInChildren<ParticleSystem>())
+    {
+      particles.Play();
+    }
   }
 
   public void StartParticlesFx2()

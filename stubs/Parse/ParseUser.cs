@@ -1,0 +1,15 @@
+// Stand-in for the Parse client's ParseUser: the signed-in player's user record.
+namespace Parse
+{
+	public class ParseUser : ParseObject
+	{
+		public ParseUser() : base("_User") { }
+
+		public static ParseUser CurrentUser { get; internal set; }
+
+		public static void LogOut()
+		{
+			CurrentUser = null;
+		}
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for the state-machine plug-in's (PlayMaker) built-in actions that the prefabs use: call a method, load a scene.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	// Calls a method without arguments on a behaviour, public or private, as the plug-in's call-method action does.
+	[Serializable]
+	public class CallMethod : FsmStateAction
+	{
+		public MonoBehaviour behaviour;
+		public string methodName;
+
+		public override void OnEnter()
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			MethodInfo method = null;
+			for (Type type = behaviour.GetType(); method == null && type != null; type = type.BaseType)
+			{
+				method = type.GetMethod(methodName, flags, null, Type.EmptyTypes, null);
+			}
+			if (method == null)
+			{
+				throw new MissingMethodException(behaviour.GetType().Name, methodName);
+			}
+			method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, null, null);
+			Finish();
+		}
+	}
+
+	[Serializable]
+	public class LoadLevel : FsmStateAction
+	{
+		public string levelName;
+
+		public override void OnEnter()
+		{
+			Application.LoadLevel(levelName);
+			Finish();
+		}
+	}
+}
