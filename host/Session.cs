@@ -45,8 +45,10 @@ namespace Host
 		public static void RegisterScenes()
 		{
 			LevelsScene.RegisterPrefabs();
+			GamePlayScene.RegisterPrefabs();
 			Engine.RegisterScene(0, "Title", TitleScene.Build);
 			Engine.RegisterScene(1, "Levels", LevelsScene.Build);
+			Engine.RegisterScene(2, "Game Play", GamePlayScene.Build);
 		}
 
 		/// <summary>Runs one command, then one frame; returns the screen, or null for quit.</summary>
@@ -130,6 +132,7 @@ namespace Host
 					else if (mb is Stars stars) screen.Append('(').Append(CountStars(stars)).Append(" stars)\n");
 				}
 			}
+			if (Engine.SceneName == "Game Play") screen.Append(GamePlayScene.BoardText());
 			return screen.ToString();
 		}
 	}
