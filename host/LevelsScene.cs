@@ -54,6 +54,8 @@ namespace Host
 			director.levelSummary = BuildSummary(root, director);
 			director.gameSuccessPanel = BuildSuccess(root, director);
 			director.gameFailedPanel = BuildFailed(root, director);
+			NewAchievements achievements = Ui.Add<NewAchievements>("NewAchievements", root);
+			achievements.label = Ui.Label("Label", achievements.transform);
 
 			director.trophyCollectionPanel = Ui.Node("TrophyCollectionPanel", root, false);
 			MyTrophiesPanel trophies = Ui.Add<MyTrophiesPanel>("MyTrophies", director.trophyCollectionPanel.transform);

@@ -27,10 +27,10 @@ public class GameSceneDirector : MonoBehaviour
 	/// </summary>
 	public UILabel messageLabel;
 
-	private static float FADE_TIME = 1.0f;
-	private static float GO_TIME = 1.0f;
-	private static float GAME_OVER_TIME = 2.0f;
-	private static Color WARNING_COLOR = new Color(1.0f, 0.3f, 0.3f);
+	private const float FADE_TIME = 1.0f;
+	private const float GO_TIME = 1.0f;
+	private const float GAME_OVER_TIME = 2.0f;
+	private static readonly Color WARNING_COLOR = new Color(1.0f, 0.3f, 0.3f);
 
 	private ILevelDefinition level;
 	private Pill pill;

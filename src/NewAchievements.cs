@@ -5,16 +5,17 @@ using UnityEngine;
 
 /// <summary>
 /// Awards trophies for the game just finished, into the player's TrophyCollection, and shows the
-/// ones this game earned on the result panel.
+/// ones this game earned on its label for a moment. One in the Levels scene.
 /// </summary>
-public class NewAchievements {
+public class NewAchievements : MonoBehaviour {
+	public UILabel label;
 
 	private static NewAchievements _instance;
 
 	public static NewAchievements instance {
 		get {
 			if (_instance == null) {
-				_instance = new NewAchievements();
+				_instance = FindObjectOfType<NewAchievements>();
 			}
 			return _instance;
 		}
@@ -98,15 +99,23 @@ public class NewAchievements {
 	}
 
 	/// <summary>
-	/// Shows the trophies this game earned for a moment (2 s of game time).
+	/// Shows the trophies this game earned for a moment (2 s of game time); hidden by this object,
+	/// so closing the result panel does not leave them on screen.
 	/// </summary>
 	public IEnumerator ShowChapterAchievementsCo() {
 		if (earnedThisGame.Count == 0) {
 			yield break;
 		}
+		string text = "New Trophy!";
 		foreach (Trophy trophy in earnedThisGame) {
-			DebugUtils.Log("New trophy: " + MyTrophiesPanel.GetTitle(trophy) + " - " + MyTrophiesPanel.GetDescription(trophy));
+			text += "\n" + MyTrophiesPanel.GetTitle(trophy);
 		}
-		yield return new WaitForSeconds(2f);
+		label.text = text;
+		CancelInvoke("Hide");
+		Invoke("Hide", 2f);
+	}
+
+	private void Hide() {
+		label.text = "";
 	}
 }

@@ -117,6 +117,10 @@ public class TrainingLevelB : TrainingLevelAbstract
 		{
 			if (needSecondPill)
 			{
+				// Reset on both branches, so the next check always tests the viruses (before Failed
+				// redraws the lesson, which sets it again).
+				needSecondPill = false;
+
 				// The first pill must fill both (3, 6) and (4, 6); any other landing fails without
 				// spawning a second pill.
 				if (!Gameboard.instance.IsPositionOccupied(4, 6) || 
@@ -139,9 +143,6 @@ public class TrainingLevelB : TrainingLevelAbstract
                     Spawner.instance.SetNextPill(MyEnums.BlockColor.Green, MyEnums.BlockColor.Green);
 					GameSceneDirector.instance.TriggerSpawn();
 				}
-				
-				// Reset on both branches, so the next check always tests the viruses.
-				needSecondPill = false;
 			}
 			else
 			{

@@ -54,6 +54,8 @@ public class TrainingLevelC : TrainingLevelAbstract
 		{
 			if (needSecondPill)
 			{
+				needSecondPill = false;
+
 				// Same first-pill rule as the two-pill lesson: both (3, 6) and (4, 6) must be
 				// filled.
 				if (!Gameboard.instance.IsPositionOccupied(4, 6) || 
@@ -76,8 +78,6 @@ public class TrainingLevelC : TrainingLevelAbstract
 					Spawner.instance.SetNextPill(MyEnums.BlockColor.Blue, MyEnums.BlockColor.Green);
 					GameSceneDirector.instance.TriggerSpawn();
 				}
-				
-				needSecondPill = false;
 			}
 			else
 			{

@@ -148,6 +148,7 @@ public static class FB
 	static FBResult Graph(string query, HttpMethod method)
 	{
 		if (!IsLoggedIn) return Error("An active access token must be used to query information about the current user.", 2500);
+		if (account.ContainsKey("graph_error")) return Error((string)account["graph_error"], 190); // an account whose session the service refuses
 		if (method != HttpMethod.GET) return Error("Unsupported method " + method, 100);
 		string[] parts = query.Split(new char[] { '?' }, 2);
 		string path = parts[0].Trim('/');

@@ -73,9 +73,17 @@ public class PlayMakerFSM : MonoBehaviour
 		busy = true;
 		try
 		{
-			if (work != null)
+			try
 			{
-				work();
+				if (work != null)
+				{
+					work();
+				}
+			}
+			catch (Exception e)
+			{
+				// The engine logs an action's exception; events it sent before that are still followed.
+				Engine.Report(e);
 			}
 			while (pending.Count > 0)
 			{

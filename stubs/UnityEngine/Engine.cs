@@ -205,16 +205,19 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children.ToArray()) Activated(child.gameObject);
 		}
 
+		/// <summary>The object has just left the active hierarchy: OnDisable and coroutines stopped, for it and its active children.</summary>
 		internal static void Deactivated(GameObject go)
 		{
-			if (loading || !go.active) return;
+			if (loading) return;
 			foreach (Component c in go.components.ToArray()) {
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || !mb.awoken || mb.destroyed) continue;
 				StopCoroutines(mb, x => true);
 				if (mb.enabled) CallMessage(mb, "OnDisable");
 			}
-			foreach (Transform child in go.transform.children.ToArray()) Deactivated(child.gameObject);
+			foreach (Transform child in go.transform.children.ToArray()) {
+				if (child.gameObject.active) Deactivated(child.gameObject);
+			}
 		}
 
 		// ---- destroy ----
