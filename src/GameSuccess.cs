@@ -30,6 +30,8 @@ public class GameSuccess : MonoBehaviour {
 		yield return 0;
 
 		this.levelNum = (int)gameResults.level;
+		// shown again after a sign-in that Share started with the input disabled
+		SetUIActive(true);
 		this.levelNumLabel.text = "Level " + this.levelNum;
 		// Strictly greater: equalling the previous high score shows "Level Completed!".
 		if((int)gameResults.score > gameResults.prevHighScore) {
@@ -122,8 +124,8 @@ public class GameSuccess : MonoBehaviour {
 			SetUIActive(true);
 		}
 
-		// facebook login ready
-		if(status == MyEnums.OnlineStatusEvent.LoggedIn && gameObject.activeInHierarchy) {
+		// facebook login ready (the director hides this panel while connecting, then shows it again)
+		if(status == MyEnums.OnlineStatusEvent.LoggedIn) {
 			// Unregistered before sharing so later status events do not open the dialog again.
 			OnlineServicesManager.instance.UnregisterEventListener(OnlineStatusChangeListener);
 			ShowShareDialog();

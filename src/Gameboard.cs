@@ -222,6 +222,7 @@ public class Gameboard : MonoBehaviour
 			yield return new WaitForSeconds(CLEAR_DELAY);
 
 			List<Virus> killed = new List<Virus>();
+			bool piecesRemoved = false;
 
 			foreach (List<GameObject> run in runs)
 			{
@@ -242,6 +243,7 @@ public class Gameboard : MonoBehaviour
 							half.partner.partner = null;
 						}
 						RemoveItem(item);
+						piecesRemoved = true;
 					}
 					else if (!virus.SurvivesAnalysis(analysis))
 					{
@@ -258,7 +260,8 @@ public class Gameboard : MonoBehaviour
 
 			ApplyGravity();
 
-			runs = FindRuns();
+			// A run of spores that all survive this pill changes nothing: looking again would find it again.
+			runs = piecesRemoved || killed.Count > 0 ? FindRuns() : new List<List<GameObject>>();
 		}
 
 		ScoreManager.instance.ScorePill(runCount, killCount);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Facebook;
 using Facebook.MiniJSON;
 using UnityEngine;
@@ -22,7 +23,7 @@ public static class FB
 
 	public static void SetAccount(string json)
 	{
-		SignOut();
+		Reset();
 		account = Json.Deserialize(json) as Dictionary<string, object>;
 	}
 
@@ -31,106 +32,71 @@ public static class FB
 		SetAccount(File.ReadAllText(path));
 	}
 
-	public static void ClearAccount()
-	{
-		SignOut();
-		account = null;
-	}
-
 	// Drops the session, the account and the records.
 	public static void Reset()
 	{
-		ClearAccount();
+		IsLoggedIn = false;
+		UserId = AccessToken = null;
+		account = null;
 		Posts.Clear();
 		Requests.Clear();
 	}
 
-	static void SignOut()
+	public static void Init(Action onInitComplete)
 	{
-		IsLoggedIn = false;
-		UserId = null;
-		AccessToken = null;
-	}
-
-	public static void Init(Action onInitComplete, Action<bool> onHideUnity = null)
-	{
-		if (onInitComplete != null) onInitComplete();
+		onInitComplete();
 	}
 
 	public static void Login(string scope, FacebookDelegate callback)
 	{
 		if (account == null) {
-			Reply(callback, Error("No Facebook account to sign in with", 1));
+			callback(Error("No Facebook account to sign in with", 1));
 			return;
 		}
 		IsLoggedIn = true;
 		UserId = (string)account["id"];
 		AccessToken = "EAA" + Guid.NewGuid().ToString("N");
-		Reply(callback, new FBResult(Json.Serialize(new Dictionary<string, object> {
-			{ "is_logged_in", true }, { "user_id", UserId }, { "access_token", AccessToken } })));
+		callback(Reply(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", UserId }, { "access_token", AccessToken } }));
 	}
 
-	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
+	public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null)
 	{
-		Reply(callback, Graph(query, method));
+		callback(Graph(query));
 	}
 
 	public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "",
 		string linkDescription = "", string picture = "", FacebookDelegate callback = null)
 	{
-		if (!IsLoggedIn) {
-			Reply(callback, Error("The user is not signed in", 102));
-			return;
-		}
 		string id = UserId + "_" + (Posts.Count + 1);
-		Posts.Add(new Dictionary<string, object> {
-			{ "id", id }, { "from", UserId }, { "toId", toId }, { "link", link }, { "linkName", linkName },
-			{ "linkCaption", linkCaption }, { "linkDescription", linkDescription }, { "picture", picture } });
-		Reply(callback, new FBResult(Json.Serialize(new Dictionary<string, object> { { "id", id } })));
+		if (IsLoggedIn) Posts.Add(new Dictionary<string, object> { { "id", id }, { "from", UserId }, { "toId", toId }, { "link", link },
+			{ "linkName", linkName }, { "linkCaption", linkCaption }, { "linkDescription", linkDescription }, { "picture", picture } });
+		if (callback != null) callback(IsLoggedIn ? Reply(new Dictionary<string, object> { { "id", id } }) : Error("The user is not signed in", 102));
 	}
 
-	// Sends to `to`, or else to every friend, less excludeIds, at most maxRecipients; with nobody to send to the dialog is cancelled.
+	// Sends to every friend (the game names no recipients); with no friend to send to, the dialog is cancelled.
 	public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null,
 		int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
 	{
-		if (!IsLoggedIn) {
-			Reply(callback, Error("The user is not signed in", 102));
-			return;
-		}
-		List<string> recipients = new List<string>();
-		if (to != null) {
-			recipients.AddRange(to);
-		} else {
-			foreach (Dictionary<string, object> friend in List(account, "friends")) recipients.Add((string)friend["id"]);
-		}
-		if (excludeIds != null) recipients.RemoveAll(id => Array.IndexOf(excludeIds, id) >= 0);
-		if (maxRecipients.HasValue && recipients.Count > maxRecipients.Value) recipients.RemoveRange(maxRecipients.Value, recipients.Count - maxRecipients.Value);
-		if (recipients.Count == 0) {
-			Reply(callback, new FBResult(Json.Serialize(new Dictionary<string, object> { { "cancelled", true } })));
-			return;
-		}
+		List<string> friends = new List<string>();
+		foreach (Dictionary<string, object> friend in List("friends")) friends.Add((string)friend["id"]);
 		string request = (Requests.Count + 1000000001).ToString();
-		Requests.Add(new Dictionary<string, object> {
-			{ "request", request }, { "from", UserId }, { "to", recipients }, { "message", message }, { "data", data }, { "title", title } });
-		Reply(callback, new FBResult(Json.Serialize(new Dictionary<string, object> { { "request", request }, { "to", recipients } })));
+		if (IsLoggedIn && friends.Count > 0) Requests.Add(new Dictionary<string, object> { { "request", request }, { "from", UserId }, { "to", friends }, { "message", message }, { "title", title } });
+		if (callback != null) callback(!IsLoggedIn ? Error("The user is not signed in", 102) : Reply(friends.Count == 0
+			? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "request", request }, { "to", friends } }));
 	}
 
-	// The account's picture for "https://graph.facebook.com/{id}/picture?...", or null for any other URL or id.
+	// The account's picture for its "https://graph.facebook.com/{id}/picture?..." URL, or null.
 	public static Texture2D PictureFor(string url)
 	{
-		string prefix = "https://graph.facebook.com/";
-		if (account == null || url == null || !url.StartsWith(prefix)) return null;
-		string[] path = url.Substring(prefix.Length).Split('?')[0].Split('/');
-		Dictionary<string, object> picture = account.ContainsKey("picture") ? account["picture"] as Dictionary<string, object> : null;
-		if (path.Length != 2 || path[1] != "picture" || path[0] != (string)account["id"] || picture == null) return null;
-		Texture2D texture = new Texture2D(Convert.ToInt32(picture["width"]), Convert.ToInt32(picture["height"]));
-		texture.name = path[0] + " picture";
-		return texture;
+		object picture = null;
+		if (account == null || !url.StartsWith("https://graph.facebook.com/" + account["id"] + "/picture") || !account.TryGetValue("picture", out picture)) return null;
+		Dictionary<string, object> size = (Dictionary<string, object>)picture;
+		return new Texture2D(Convert.ToInt32(size["width"]), Convert.ToInt32(size["height"])) { name = account["id"] + " picture" };
 	}
 
-	static void Reply(FacebookDelegate callback, FBResult result)
+	static FBResult Reply(object reply)
 	{
-		if (callback != null) callback(result);
+		return new FBResult(Json.Serialize(reply));
 	}
 
 	static FBResult Error(string message, int code)
@@ -139,51 +105,32 @@ public static class FB
 			{ "message", message }, { "type", "OAuthException" }, { "code", code } } } }), message);
 	}
 
-	static List<object> List(Dictionary<string, object> node, string key)
+	static List<object> List(string key)
 	{
-		return node.ContainsKey(key) && node[key] is List<object> ? (List<object>)node[key] : new List<object>();
+		return account != null && account.TryGetValue(key, out object list) && list is List<object> ? (List<object>)list : new List<object>();
 	}
 
-	// Graph: "me" (the profile, its "friends" as an edge), "me/friends", "me/scores", "app/scores"; "fields" with .limit(N) and .fields(..), and "limit".
-	static FBResult Graph(string query, HttpMethod method)
+	// Graph: "me" (the profile; "friends" as an edge), "me/friends", "me/scores", "app/scores" (best first); "?fields=" with .limit(N) and .fields(..).
+	static FBResult Graph(string query)
 	{
 		if (!IsLoggedIn) return Error("An active access token must be used to query information about the current user.", 2500);
 		if (account.ContainsKey("graph_error")) return Error((string)account["graph_error"], 190); // an account whose session the service refuses
-		if (method != HttpMethod.GET) return Error("Unsupported method " + method, 100);
-		string[] parts = query.Split(new char[] { '?' }, 2);
+		string[] parts = query.Split('?');
 		string path = parts[0].Trim('/');
-		List<Field> fields = null;
-		int limit = -1;
-		if (parts.Length > 1) {
-			foreach (string arg in parts[1].Split('&')) {
-				string[] kv = arg.Split(new char[] { '=' }, 2);
-				string value = kv.Length > 1 ? Uri.UnescapeDataString(kv[1]) : "";
-				if (kv[0] == "fields") fields = Field.ParseList(value);
-				else if (kv[0] == "limit") limit = int.Parse(value);
-			}
-		}
-		// On a list path, a limit given on one of the item's fields (as in "score,user.limit(N)") limits the list.
-		if (path != "me" && limit < 0 && fields != null) {
-			foreach (Field f in fields) if (f.Limit >= 0) limit = f.Limit;
-		}
-		object reply;
-		if (path == "me") {
-			reply = Node(account, fields);
-		} else if (path == "me/friends") {
-			reply = Edge(List(account, "friends"), fields ?? Field.ParseList("id,name"), limit);
-		} else if (path == "me/scores" || path == "app/scores") {
-			List<object> scores = new List<object>(List(account, "scores"));
-			if (path == "me/scores") scores.RemoveAll(s => (string)((Dictionary<string, object>)((Dictionary<string, object>)s)["user"])["id"] != UserId);
-			scores.Sort((a, b) => Convert.ToInt64(((Dictionary<string, object>)b)["score"]).CompareTo(Convert.ToInt64(((Dictionary<string, object>)a)["score"])));
-			reply = Edge(scores, fields, limit);
-		} else {
-			return Error("Unknown path components: /" + path, 2500);
-		}
-		return new FBResult(Json.Serialize(reply));
+		string fields = parts.Length > 1 && parts[1].StartsWith("fields=") ? Uri.UnescapeDataString(parts[1].Substring(7)) : null;
+		// On a list path, a limit on one of the item's fields (as in "score,user.limit(N)") limits the list.
+		Match limit = Regex.Match(fields ?? "", @"\.limit\((\d+)\)");
+		List<object> scores = new List<object>(List("scores"));
+		scores.Sort((a, b) => Convert.ToInt64(((Dictionary<string, object>)b)["score"]).CompareTo(Convert.ToInt64(((Dictionary<string, object>)a)["score"])));
+		if (path == "me/scores") scores.RemoveAll(s => (string)((Dictionary<string, object>)((Dictionary<string, object>)s)["user"])["id"] != UserId);
+		if (path == "me") return Reply(Node(account, fields));
+		if (path == "me/friends") return Reply(Edge(List("friends"), fields ?? "id,name", -1));
+		if (path == "me/scores" || path == "app/scores") return Reply(Edge(scores, fields, limit.Success ? int.Parse(limit.Groups[1].Value) : -1));
+		return Error("Unknown path components: /" + path, 2500);
 	}
 
-	// The node's requested fields (a list field as an edge), or without fields its plain fields (no lists, no picture).
-	static Dictionary<string, object> Node(Dictionary<string, object> node, List<Field> fields)
+	// The node's requested fields (a list as an edge), or without fields its plain fields (no lists, no picture).
+	static Dictionary<string, object> Node(Dictionary<string, object> node, string fields)
 	{
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		if (fields == null) {
@@ -192,64 +139,24 @@ public static class FB
 			}
 			return reply;
 		}
-		foreach (Field f in fields) {
-			object value;
-			if (!node.TryGetValue(f.Name, out value)) continue;
-			if (value is List<object>) reply[f.Name] = Edge((List<object>)value, f.Fields ?? Field.ParseList("id,name"), f.Limit);
-			else if (value is Dictionary<string, object>) reply[f.Name] = Node((Dictionary<string, object>)value, f.Fields);
-			else reply[f.Name] = value;
+		// Top-level commas only; each field is name[.limit(N)][.fields(a,b)].
+		foreach (string field in Regex.Split(fields, @",(?![^(]*\))")) {
+			Match m = Regex.Match(field.Trim(), @"^(\w+)(?:\.limit\((\d+)\)|\.fields\(([^)]*)\))*$");
+			string name = m.Groups[1].Value, sub = m.Groups[3].Success ? m.Groups[3].Value : null;
+			if (!node.TryGetValue(name, out object value)) continue;
+			if (value is List<object>) reply[name] = Edge((List<object>)value, sub ?? "id,name", m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : -1);
+			else if (value is Dictionary<string, object>) reply[name] = Node((Dictionary<string, object>)value, sub);
+			else reply[name] = value;
 		}
 		return reply;
 	}
 
-	static Dictionary<string, object> Edge(List<object> items, List<Field> fields, int limit)
+	static Dictionary<string, object> Edge(List<object> items, string fields, int limit)
 	{
 		List<object> data = new List<object>();
 		foreach (object item in items) {
-			if (limit >= 0 && data.Count >= limit) break;
-			data.Add(Node((Dictionary<string, object>)item, fields));
+			if (data.Count != limit) data.Add(Node((Dictionary<string, object>)item, fields));
 		}
 		return new Dictionary<string, object> { { "data", data } };
-	}
-
-	// One entry of a "fields" list: name, then .limit(N) and .fields(a,b) in any order.
-	class Field
-	{
-		public string Name;
-		public int Limit = -1;
-		public List<Field> Fields;
-
-		public static List<Field> ParseList(string text)
-		{
-			List<Field> list = new List<Field>();
-			int depth = 0, start = 0;
-			for (int i = 0; i <= text.Length; i++) {
-				if (i == text.Length || (text[i] == ',' && depth == 0)) {
-					if (i > start) list.Add(Parse(text.Substring(start, i - start).Trim()));
-					start = i + 1;
-				} else if (text[i] == '(') depth++;
-				else if (text[i] == ')') depth--;
-			}
-			return list;
-		}
-
-		static Field Parse(string text)
-		{
-			Field f = new Field();
-			int dot = text.IndexOf('.');
-			f.Name = dot < 0 ? text : text.Substring(0, dot);
-			while (dot >= 0) {
-				int open = text.IndexOf('(', dot), close = open, depth = 0;
-				for (; close < text.Length; close++) {
-					if (text[close] == '(') depth++;
-					else if (text[close] == ')' && --depth == 0) break;
-				}
-				string modifier = text.Substring(dot + 1, open - dot - 1), arg = text.Substring(open + 1, close - open - 1);
-				if (modifier == "limit") f.Limit = int.Parse(arg);
-				else if (modifier == "fields") f.Fields = ParseList(arg);
-				dot = close + 1 < text.Length && text[close + 1] == '.' ? close + 1 : -1;
-			}
-			return f;
-		}
 	}
 }

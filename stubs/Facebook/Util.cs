@@ -18,23 +18,14 @@ public class Util
 	// The "data" list of a scores reply (empty when there is none).
 	public static List<object> DeserializeScores(string response)
 	{
-		Dictionary<string, object> reply = Json.Deserialize(response) as Dictionary<string, object>;
-		object data;
-		if (reply != null && reply.TryGetValue("data", out data) && data is List<object>) return (List<object>)data;
-		return new List<object>();
+		return Json.Deserialize(response) is Dictionary<string, object> reply && reply.GetValueOrDefault("data") is List<object> data ? data : new List<object>();
 	}
 
 	// The friends' "data" list inside a /me reply (empty when there is none).
 	public static List<object> DeserializeJSONFriends(string response)
 	{
-		Dictionary<string, object> reply = Json.Deserialize(response) as Dictionary<string, object>;
-		object friends;
-		object data;
-		if (reply != null && reply.TryGetValue("friends", out friends) && friends is Dictionary<string, object>
-			&& ((Dictionary<string, object>)friends).TryGetValue("data", out data) && data is List<object>) {
-			return (List<object>)data;
-		}
-		return new List<object>();
+		return Json.Deserialize(response) is Dictionary<string, object> reply && reply.GetValueOrDefault("friends") is Dictionary<string, object> friends
+			&& friends.GetValueOrDefault("data") is List<object> data ? data : new List<object>();
 	}
 
 	// The reply's plain fields (strings, numbers, bools) as strings; empty for a reply without them.

@@ -10,35 +10,22 @@ namespace Parse
 		// Finds the user linked to this Facebook id, or makes one, stores the token and makes it the current user.
 		public static Task<ParseUser> LogInAsync(string facebookId, string accessToken, DateTime expiration)
 		{
-			ParseUser user = null;
+			if (ParseServer.Fails()) return Task.FromException<ParseUser>(new InvalidOperationException("Could not reach the server"));
+			ParseUser user = new ParseUser();
 			foreach (KeyValuePair<string, Dictionary<string, object>> record in ParseServer.Records("_User")) {
-				if (facebookId != null && facebookId == FacebookIdOf(record.Value)) {
-					user = (ParseUser)ParseServer.Live("_User", record.Key);
-					user.fields = (Dictionary<string, object>)ParseServer.FromStored(record.Value);
-					break;
-				}
+				if (facebookId == FacebookIdOf(record.Value)) user = (ParseUser)ParseServer.Read("_User", record.Key);
 			}
-			if (user == null) user = new ParseUser();
-			user["authData"] = new Dictionary<string, object> {
-				{ "facebook", new Dictionary<string, object> {
-					{ "id", facebookId },
-					{ "access_token", accessToken },
-					{ "expiration_date", expiration.ToUniversalTime().ToString("o") } } }
-			};
+			user["authData"] = new Dictionary<string, object> { { "facebook", new Dictionary<string, object> {
+				{ "id", facebookId }, { "access_token", accessToken }, { "expiration_date", expiration.ToUniversalTime().ToString("o") } } } };
 			user.SaveAsync();
 			ParseUser.CurrentUser = user;
 			return Task.FromResult(user);
 		}
 
-		internal static string FacebookIdOf(Dictionary<string, object> userFields)
+		internal static string FacebookIdOf(Dictionary<string, object> user)
 		{
-			object authData, facebook, id;
-			if (userFields.TryGetValue("authData", out authData) && authData is Dictionary<string, object>
-				&& ((Dictionary<string, object>)authData).TryGetValue("facebook", out facebook) && facebook is Dictionary<string, object>
-				&& ((Dictionary<string, object>)facebook).TryGetValue("id", out id)) {
-				return id as string;
-			}
-			return null;
+			return user.GetValueOrDefault("authData") is Dictionary<string, object> auth && auth.GetValueOrDefault("facebook") is Dictionary<string, object> facebook
+				? facebook["id"] as string : null;
 		}
 	}
 }

@@ -41,15 +41,10 @@ namespace Parse
 
 		public Task<ParseObject> FetchAsync()
 		{
-			if (ParseServer.FailNextFetch) {
-				ParseServer.FailNextFetch = false;
-				return Task.FromException<ParseObject>(new InvalidOperationException("Fetch failed"));
+			if (ParseServer.Fails() || !ParseServer.Has(ClassName, ObjectId)) {
+				return Task.FromException<ParseObject>(new InvalidOperationException("Fetch failed: " + ClassName + " " + ObjectId));
 			}
-			Dictionary<string, object> stored = ObjectId == null ? null : ParseServer.Find(ClassName, ObjectId);
-			if (stored == null) {
-				return Task.FromException<ParseObject>(new InvalidOperationException("Object not found: " + ClassName + " " + ObjectId));
-			}
-			fields = (Dictionary<string, object>)ParseServer.FromStored(stored);
+			ParseServer.Read(ClassName, ObjectId, this);
 			dirty = false;
 			return Task.FromResult(this);
 		}
@@ -62,7 +57,7 @@ namespace Parse
 
 		public Task DeleteAsync()
 		{
-			if (ObjectId != null) ParseServer.Remove(ClassName, ObjectId);
+			ParseServer.Remove(this);
 			return Task.CompletedTask;
 		}
 
@@ -73,17 +68,17 @@ namespace Parse
 			return Task.CompletedTask;
 		}
 
-		// Saves this object after the new or changed objects it points at, directly or inside lists and dictionaries.
+		// Saves the new or changed objects this one points at (directly or inside lists and dictionaries), then this one.
 		void Save(HashSet<ParseObject> saved)
 		{
 			if (!saved.Add(this)) return;
-			if (ObjectId == null) ParseServer.AssignId(this);
+			if (ObjectId == null) ObjectId = Guid.NewGuid().ToString("N").Substring(0, 10);
 			List<ParseObject> children = new List<ParseObject>();
 			CollectPointers(fields, children);
 			foreach (ParseObject child in children) {
 				if (child.ObjectId == null || child.dirty) child.Save(saved);
 			}
-			ParseServer.Write(ClassName, ObjectId, (Dictionary<string, object>)ParseServer.ToStored(fields));
+			ParseServer.Write(this);
 			dirty = false;
 		}
 

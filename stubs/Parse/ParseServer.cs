@@ -11,17 +11,14 @@ namespace Parse
 	{
 		// class name -> object id -> stored fields; a pointer is stored as {"__type":"Pointer","className":..,"objectId":..}
 		static Dictionary<string, Dictionary<string, Dictionary<string, object>>> store = new Dictionary<string, Dictionary<string, Dictionary<string, object>>>();
-		// the one live client object per class and id, for resolving pointers
-		static Dictionary<string, ParseObject> live = new Dictionary<string, ParseObject>();
 
-		// When true, the next FetchAsync fails (then it turns false again).
-		public static bool FailNextFetch;
+		// When true, the next sign-in or fetch fails (then it turns false again), as when the server cannot be reached.
+		public static bool FailNextRequest;
 
 		public static void Reset()
 		{
 			store.Clear();
-			live.Clear();
-			FailNextFetch = false;
+			FailNextRequest = false;
 			ParseUser.CurrentUser = null;
 		}
 
@@ -30,13 +27,9 @@ namespace Parse
 		{
 			Reset();
 			if (!File.Exists(path)) return;
-			Dictionary<string, object> classes = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
-			foreach (KeyValuePair<string, object> c in classes) {
-				Dictionary<string, Dictionary<string, object>> records = new Dictionary<string, Dictionary<string, object>>();
-				foreach (KeyValuePair<string, object> r in (Dictionary<string, object>)c.Value) {
-					records[r.Key] = (Dictionary<string, object>)r.Value;
-				}
-				store[c.Key] = records;
+			foreach (KeyValuePair<string, object> c in (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path))) {
+				store[c.Key] = new Dictionary<string, Dictionary<string, object>>();
+				foreach (KeyValuePair<string, object> r in (Dictionary<string, object>)c.Value) store[c.Key][r.Key] = (Dictionary<string, object>)r.Value;
 			}
 		}
 
@@ -45,58 +38,53 @@ namespace Parse
 			File.WriteAllText(path, Json.Serialize(store));
 		}
 
-		// The stored records of a class (a copy of the list, the records themselves as stored).
-		public static List<KeyValuePair<string, Dictionary<string, object>>> Records(string className)
+		// The stored records of a class by id (a copy of the index, the records as stored).
+		public static Dictionary<string, Dictionary<string, object>> Records(string className)
 		{
-			Dictionary<string, Dictionary<string, object>> records;
-			if (!store.TryGetValue(className, out records)) return new List<KeyValuePair<string, Dictionary<string, object>>>();
-			return new List<KeyValuePair<string, Dictionary<string, object>>>(records);
+			return new Dictionary<string, Dictionary<string, object>>(store.ContainsKey(className) ? store[className] : new Dictionary<string, Dictionary<string, object>>());
 		}
 
-		public static Dictionary<string, object> Find(string className, string objectId)
+		internal static bool Fails()
 		{
-			Dictionary<string, Dictionary<string, object>> records;
-			Dictionary<string, object> fields;
-			if (store.TryGetValue(className, out records) && records.TryGetValue(objectId, out fields)) return fields;
-			return null;
+			bool fails = FailNextRequest;
+			FailNextRequest = false;
+			return fails;
 		}
 
-		internal static void Write(string className, string objectId, Dictionary<string, object> fields)
+		internal static void Write(ParseObject o)
 		{
-			if (!store.ContainsKey(className)) store[className] = new Dictionary<string, Dictionary<string, object>>();
-			store[className][objectId] = fields;
+			if (!store.ContainsKey(o.ClassName)) store[o.ClassName] = new Dictionary<string, Dictionary<string, object>>();
+			store[o.ClassName][o.ObjectId] = (Dictionary<string, object>)ToStored(o.fields);
 		}
 
-		internal static void Remove(string className, string objectId)
+		internal static void Remove(ParseObject o)
 		{
-			if (store.ContainsKey(className)) store[className].Remove(objectId);
+			if (o.ObjectId != null && store.ContainsKey(o.ClassName)) store[o.ClassName].Remove(o.ObjectId);
 		}
 
-		internal static void AssignId(ParseObject o)
+		internal static bool Has(string className, string objectId)
 		{
-			string id;
-			do {
-				id = Guid.NewGuid().ToString("N").Substring(0, 10);
-			} while (Find(o.ClassName, id) != null || live.ContainsKey(o.ClassName + "/" + id));
-			o.ObjectId = id;
-			live[o.ClassName + "/" + id] = o;
+			return objectId != null && store.ContainsKey(className) && store[className].ContainsKey(objectId);
 		}
 
-		// The live object for this class and id, or a new unfetched one.
-		internal static ParseObject Live(string className, string objectId)
+		// The stored record read into a client object (`into`, or a new one); pointers become unfetched objects.
+		internal static ParseObject Read(string className, string objectId, ParseObject into = null)
 		{
-			ParseObject o;
-			if (!live.TryGetValue(className + "/" + objectId, out o)) {
-				o = className == "_User" ? new ParseUser() : new ParseObject(className);
-				o.ObjectId = objectId;
-				o.dirty = false;
-				live[className + "/" + objectId] = o;
-			}
+			ParseObject o = into ?? Pointer(className, objectId);
+			o.fields = (Dictionary<string, object>)FromStored(store[className][objectId]);
+			return o;
+		}
+
+		static ParseObject Pointer(string className, string objectId)
+		{
+			ParseObject o = className == "_User" ? new ParseUser() : new ParseObject(className);
+			o.ObjectId = objectId;
+			o.dirty = false;
 			return o;
 		}
 
 		// A copy of a client value for the store: objects become pointers, lists and dictionaries are copied.
-		internal static object ToStored(object value)
+		static object ToStored(object value)
 		{
 			if (value is ParseObject) {
 				ParseObject o = (ParseObject)value;
@@ -115,15 +103,12 @@ namespace Parse
 			return value;
 		}
 
-		// A copy of a stored value for the client: pointers become the live objects.
-		internal static object FromStored(object value)
+		// A copy of a stored value for the client: pointers become unfetched objects.
+		static object FromStored(object value)
 		{
 			if (value is Dictionary<string, object>) {
 				Dictionary<string, object> d = (Dictionary<string, object>)value;
-				object type;
-				if (d.TryGetValue("__type", out type) && "Pointer".Equals(type)) {
-					return Live((string)d["className"], (string)d["objectId"]);
-				}
+				if ("Pointer".Equals(d.GetValueOrDefault("__type"))) return Pointer((string)d["className"], (string)d["objectId"]);
 				Dictionary<string, object> copy = new Dictionary<string, object>();
 				foreach (KeyValuePair<string, object> e in d) copy[e.Key] = FromStored(e.Value);
 				return copy;

@@ -6,10 +6,5 @@ namespace Parse
 		public ParseUser() : base("_User") { }
 
 		public static ParseUser CurrentUser { get; internal set; }
-
-		public static void LogOut()
-		{
-			CurrentUser = null;
-		}
 	}
 }
