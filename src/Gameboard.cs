@@ -222,7 +222,6 @@ public class Gameboard : MonoBehaviour
 			yield return new WaitForSeconds(CLEAR_DELAY);
 
 			List<Virus> killed = new List<Virus>();
-			bool piecesRemoved = false;
 
 			foreach (List<GameObject> run in runs)
 			{
@@ -243,7 +242,6 @@ public class Gameboard : MonoBehaviour
 							half.partner.partner = null;
 						}
 						RemoveItem(item);
-						piecesRemoved = true;
 					}
 					else if (!virus.SurvivesAnalysis(analysis))
 					{
@@ -260,8 +258,9 @@ public class Gameboard : MonoBehaviour
 
 			ApplyGravity();
 
-			// A run of spores that all survive this pill changes nothing: looking again would find it again.
-			runs = piecesRemoved || killed.Count > 0 ? FindRuns() : new List<List<GameObject>>();
+			// A run of spores that all survive this pill is cleared by nothing, so it is no chain step.
+			runs = FindRuns();
+			runs.RemoveAll(run => run.TrueForAll(item => item.GetComponent<Virus>() != null && item.GetComponent<Virus>().SurvivesAnalysis(analysis)));
 		}
 
 		ScoreManager.instance.ScorePill(runCount, killCount);

@@ -11,10 +11,6 @@ public class LeaderboardDataList : IEnumerable<LeaderboardEntry> {
 
 	private List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
 
-	public List<LeaderboardEntry> Entries {
-		get { return entries; }
-	}
-
 	public void Add(LeaderboardEntry entry) {
 		entries.Add(entry);
 	}

@@ -159,7 +159,10 @@ public class LeaderboardEntry {
 		remote[LeaderboardData.Score.ToString()] = Score;
 	}
 
-	private static int ReadInt(ParseObject remote, string key) {
+	/// <summary>
+	/// A cloud record's number, 0 when the record has none.
+	/// </summary>
+	public static int ReadInt(ParseObject remote, string key) {
 		if (!remote.ContainsKey(key)) {
 			return 0;
 		}

@@ -102,7 +102,7 @@ public class LevelDataList {
 	public void MergeWithCloud(ParseObject remote) {
 		for (int level = LevelDefinitions.FIRST_LEVEL; level <= LevelDefinitions.LAST_LEVEL; level++) {
 			string prefix = "Level" + level + "_";
-			string scoreField = prefix + "score";
+			string scoreField = LeaderboardEntry.LevelScoreField(level);
 			string starsField = prefix + "stars";
 			string comboField = prefix + MyEnums.LevelData.Combo;
 			string killSizeField = prefix + MyEnums.LevelData.KillSize;
@@ -112,11 +112,11 @@ public class LevelDataList {
 				continue;
 			}
 			LevelData levelData = GetOrAddLevelData(level);
-			levelData.score = Math.Max(levelData.score, ReadInt(remote, scoreField));
-			levelData.stars = Math.Max(levelData.stars, ReadInt(remote, starsField));
-			levelData.combo = Math.Max(levelData.combo, ReadInt(remote, comboField));
-			levelData.killSize = Math.Max(levelData.killSize, ReadInt(remote, killSizeField));
-			levelData.killCount = Math.Max(levelData.killCount, ReadInt(remote, killCountField));
+			levelData.score = Math.Max(levelData.score, LeaderboardEntry.ReadInt(remote, scoreField));
+			levelData.stars = Math.Max(levelData.stars, LeaderboardEntry.ReadInt(remote, starsField));
+			levelData.combo = Math.Max(levelData.combo, LeaderboardEntry.ReadInt(remote, comboField));
+			levelData.killSize = Math.Max(levelData.killSize, LeaderboardEntry.ReadInt(remote, killSizeField));
+			levelData.killCount = Math.Max(levelData.killCount, LeaderboardEntry.ReadInt(remote, killCountField));
 
 			remote[scoreField] = levelData.score;
 			remote[starsField] = levelData.stars;
@@ -129,12 +129,5 @@ public class LevelDataList {
 			trainingCompleted = true;
 		}
 		remote[TrainingCompletedField] = trainingCompleted;
-	}
-
-	private static int ReadInt(ParseObject remote, string key) {
-		if (!remote.ContainsKey(key)) {
-			return 0;
-		}
-		return Convert.ToInt32(remote[key]);
 	}
 }

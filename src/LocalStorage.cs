@@ -36,11 +36,6 @@ public class LocalStorage {
 		return PlayerPrefs.GetFloat(key.ToString());
 	}
 
-	public static void SaveFloat(LocalStorageKey key, float value) {
-		PlayerPrefs.SetFloat(key.ToString(), value);
-		PlayerPrefs.Save();
-	}
-
 	/// <summary>
 	/// Null when unset.
 	/// </summary>

@@ -80,27 +80,19 @@ public class EventDelegate
 			return;
 		}
 		if (target == null || methodName == null) return;
-		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			if (m != null) {
-				m.Invoke(target, null);
-				return;
-			}
-		}
+		MethodInfo m = Engine.FindMethod(target.GetType(), methodName);
+		if (m != null) m.Invoke(target, null);
 	}
 }
 
-/// <summary>A table: re-positioning has nothing to lay out; it clears repositionNow and counts the runs.</summary>
+/// <summary>A table: re-positioning has nothing to lay out; it clears repositionNow.</summary>
 public class UITable : MonoBehaviour
 {
 	public bool repositionNow;
 
-	public int repositionCount { get; private set; }
-
 	public void Reposition()
 	{
 		repositionNow = false;
-		repositionCount++;
 	}
 
 	private void Update()
@@ -109,14 +101,12 @@ public class UITable : MonoBehaviour
 	}
 }
 
-/// <summary>A grid: re-positioning has nothing to lay out; it counts the runs.</summary>
+/// <summary>A grid: re-positioning has nothing to lay out.</summary>
 public class UIGrid : MonoBehaviour
 {
 	public int maxPerLine;
 
-	public int repositionCount { get; private set; }
-
-	public void Reposition() { repositionCount++; }
+	public void Reposition() { }
 }
 
 /// <summary>Click handlers added in code.</summary>
@@ -160,6 +150,5 @@ public static class UICamera
 		if (button != null) {
 			foreach (EventDelegate d in button.onClick.ToArray()) d.Execute();
 		}
-		go.SendMessage("OnClick");
 	}
 }

@@ -14,12 +14,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			MethodInfo method = null;
-			for (Type type = behaviour.GetType(); method == null && type != null; type = type.BaseType)
-			{
-				method = type.GetMethod(methodName, flags, null, Type.EmptyTypes, null);
-			}
+			MethodInfo method = Engine.FindMethod(behaviour.GetType(), methodName);
 			if (method == null)
 			{
 				throw new MissingMethodException(behaviour.GetType().Name, methodName);

@@ -115,9 +115,15 @@ public class PlayMakerFSM : MonoBehaviour
 			action.Fsm = Fsm;
 			action.Finished = false;
 		}
-		foreach (FsmStateAction action in current.actions)
+		FsmState entered = current;
+		foreach (FsmStateAction action in entered.actions)
 		{
 			action.OnEnter();
+			// an event that leaves the state ends its entry, as the plug-in does
+			if (pending.Exists(e => entered.transitions.Exists(t => t.eventName == e)))
+			{
+				break;
+			}
 		}
 	}
 }

@@ -4,22 +4,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public partial class ParticleSystem : Component
+	public class ParticleSystem : Component
 	{
 		[NonSerialized] private bool playing;
 
 		public bool isPlaying { get { return playing; } }
 
 		public void Play() { playing = true; }
-
-		public void Stop() { playing = false; }
 	}
 
-	public partial class Collider2D : Behaviour { }
+	public class Collider2D : Behaviour { }
 
-	public partial class BoxCollider2D : Collider2D { }
+	public class BoxCollider2D : Collider2D { }
 
-	public partial class Animator : Behaviour
+	public class Animator : Behaviour
 	{
 		/// <summary>Every trigger set, in order.</summary>
 		[NonSerialized] public readonly List<string> Triggers = new List<string>();
@@ -27,11 +25,11 @@ namespace UnityEngine
 		public void SetTrigger(string name) { Triggers.Add(name); }
 	}
 
-	public partial class Sprite : Object { }
+	public class Sprite : Object { }
 
-	public partial class Texture : Object { }
+	public class Texture : Object { }
 
-	public partial class Texture2D : Texture
+	public class Texture2D : Texture
 	{
 		public int width, height;
 

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public sealed partial class Coroutine
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
@@ -19,7 +19,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The host's side of the engine: what the player does with scene files, prefabs and its frame loop.</summary>
-	public static partial class Engine
+	public static class Engine
 	{
 		public const float FrameTime = 1f / 45f;
 
@@ -116,6 +116,7 @@ namespace UnityEngine
 			}
 			SceneIndex = index;
 			SceneName = scenes[index].Key;
+			List<GameObject> kept = new List<GameObject>(roots);
 			loading = true;
 			try {
 				scenes[index].Value();
@@ -123,7 +124,7 @@ namespace UnityEngine
 				loading = false;
 			}
 			foreach (GameObject go in roots.ToArray()) {
-				if (go.activeInHierarchy) Activated(go);
+				if (!kept.Contains(go) && go.activeInHierarchy) Activated(go);
 			}
 		}
 
@@ -336,28 +337,35 @@ namespace UnityEngine
 		private static bool Ready(Coroutine c)
 		{
 			if (c.waitingFor is Coroutine other) return other.done;
-			if (c.waitingFor is WaitForSeconds) return Time.time + 0.0001f >= c.resumeAt;
+			if (c.waitingFor is WaitForSeconds) return c.lastFrame < FrameCount && Time.time + 0.0001f >= c.resumeAt;
 			return c.lastFrame < FrameCount;
 		}
 
+		/// <summary>Runs the coroutine to its next yield; one that waits for a coroutine resumes as soon as that one ends.</summary>
 		private static void Step(Coroutine c)
 		{
-			c.lastFrame = FrameCount;
-			bool more;
-			try {
-				more = c.root.MoveNext();
-			} catch (Exception e) {
-				Report(e);
-				more = false;
+			while (true) {
+				c.lastFrame = FrameCount;
+				bool more;
+				try {
+					more = c.root.MoveNext();
+				} catch (Exception e) {
+					Report(e);
+					more = false;
+				}
+				if (!more || c.done) {
+					c.done = true;
+					foreach (Coroutine waiting in coroutines.ToArray()) {
+						if (!waiting.done && waiting.waitingFor == (object)c) Step(waiting);
+					}
+					return;
+				}
+				object current = c.root.Current;
+				if (current is IEnumerator nested) current = StartCoroutine(c.owner, nested, null);
+				if (current is WaitForSeconds wait) c.resumeAt = Time.time + wait.seconds;
+				c.waitingFor = current;
+				if (!(current is Coroutine other) || !other.done) return;
 			}
-			if (!more || c.done) {
-				c.done = true;
-				return;
-			}
-			object current = c.root.Current;
-			if (current is IEnumerator nested) current = StartCoroutine(c.owner, nested, null);
-			if (current is WaitForSeconds wait) c.resumeAt = Time.time + wait.seconds;
-			c.waitingFor = current;
 		}
 
 		// ---- invokes ----
@@ -369,12 +377,7 @@ namespace UnityEngine
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
-			invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(i => i.owner == owner && i.method == method);
+			invokes.RemoveAll(i => i.owner == owner && i.method == method);
 		}
 
 		// ---- instantiate ----
@@ -424,8 +427,18 @@ namespace UnityEngine
 
 		private static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+			if (f.IsStatic || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsLiteral || !CanSerialize(f.FieldType)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+		}
+
+		/// <summary>Values, strings, engine objects, [Serializable] classes, and arrays and lists of them.</summary>
+		private static bool CanSerialize(Type t)
+		{
+			if (typeof(Delegate).IsAssignableFrom(t)) return false;
+			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return CanSerialize(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return CanSerialize(t.GetGenericArguments()[0]);
+			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		private static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
@@ -442,7 +455,7 @@ namespace UnityEngine
 			if (value == null || value is string || value.GetType().IsValueType) return value;
 			object known;
 			if (map.TryGetValue(value, out known)) return known;
-			if (value is Object || value is Delegate || value is Type) return value;
+			if (value is Object) return value;
 			if (value is Array array) {
 				Array made = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
 				map[value] = made;
@@ -453,12 +466,6 @@ namespace UnityEngine
 				IList made = (IList)Activator.CreateInstance(value.GetType());
 				map[value] = made;
 				foreach (object item in list) made.Add(CopyValue(item, map));
-				return made;
-			}
-			if (value is IDictionary dict) {
-				IDictionary made = (IDictionary)Activator.CreateInstance(value.GetType());
-				map[value] = made;
-				foreach (DictionaryEntry e in dict) made[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
 				return made;
 			}
 			Type type = value.GetType();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public partial class Object
+	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
 
@@ -58,7 +58,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed partial class GameObject : Object
+	public sealed class GameObject : Object
 	{
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
 		[NonSerialized] internal bool active = true;
@@ -121,14 +121,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components) {
-				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			}
-			return null;
-		}
-
 		public T GetComponentInChildren<T>() where T : class
 		{
 			T[] all = GetComponentsInChildren<T>();
@@ -160,7 +152,7 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class Component : Object
+	public class Component : Object
 	{
 		[NonSerialized] internal GameObject go;
 
@@ -172,8 +164,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : class { return go.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-
 		public T GetComponentInChildren<T>() where T : class { return go.GetComponentInChildren<T>(); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return go.GetComponentsInChildren<T>(includeInactive); }
@@ -181,7 +171,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 	}
 
-	public partial class Behaviour : Component
+	public class Behaviour : Component
 	{
 		[SerializeField] private bool m_Enabled = true;
 
@@ -196,11 +186,9 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_Enabled && go.activeInHierarchy; } }
 	}
 
-	public partial class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal bool awoken;
 		[NonSerialized] internal bool started;
@@ -215,24 +203,14 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
 
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
-
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 	}
 
-	public partial class Transform : Component, IEnumerable
+	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Transform parentT;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -271,14 +249,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
-
-		public Transform Find(string childName)
-		{
-			foreach (Transform child in children) {
-				if (child.name == childName) return child;
-			}
-			return null;
-		}
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}

@@ -5,7 +5,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public static partial class PlayerPrefs
+	public static class PlayerPrefs
 	{
 		private static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 

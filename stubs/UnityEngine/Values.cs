@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public partial struct Vector2
+	public struct Vector2
 	{
 		public float x, y;
 
@@ -15,17 +15,13 @@ namespace UnityEngine
 		public override string ToString() { return "(" + x + ", " + y + ")"; }
 	}
 
-	public partial struct Vector3
+	public struct Vector3
 	{
 		public float x, y, z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
 		public Vector3(float x, float y) : this(x, y, 0f) { }
-
-		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-
-		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 
@@ -42,7 +38,7 @@ namespace UnityEngine
 		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
-	public partial struct Color
+	public struct Color
 	{
 		public float r, g, b, a;
 
@@ -51,7 +47,7 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 	}
 
-	public partial struct Color32
+	public struct Color32
 	{
 		public byte r, g, b, a;
 
@@ -60,24 +56,16 @@ namespace UnityEngine
 		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 	}
 
-	public static partial class Mathf
+	public static class Mathf
 	{
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int i) { return Math.Abs(i); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
-		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 	}
 
-	public static partial class Random
+	public static class Random
 	{
 		private static System.Random rng = new System.Random(0);
 
@@ -88,19 +76,16 @@ namespace UnityEngine
 
 		/// <summary>The float form includes both ends.</summary>
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-
-		public static float value { get { return (float)rng.NextDouble(); } }
 	}
 
-	public static partial class Time
+	public static class Time
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return Engine.FrameCount; } }
 	}
 
-	public static partial class Debug
+	public static class Debug
 	{
 		/// <summary>A player build, not a development build.</summary>
 		public static bool isDebugBuild { get { return false; } }
@@ -108,18 +93,15 @@ namespace UnityEngine
 		public static void Log(object message) { Engine.Log.WriteLine(message); }
 		public static void LogWarning(object message) { Engine.Log.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Engine.Log.WriteLine("Error: " + message); }
-		public static void LogException(Exception e) { Engine.Report(e); }
 	}
 
-	public static partial class Application
+	public static class Application
 	{
 		/// <summary>Every URL that OpenURL was asked to open, in order.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; }
-		public static int loadedLevel { get { return Engine.SceneIndex; } }
-		public static string loadedLevelName { get { return Engine.SceneName; } }
 
 		public static void LoadLevel(int index) { Engine.RequestScene(index); }
 		public static void LoadLevel(string name) { Engine.RequestScene(name); }
@@ -137,20 +119,20 @@ namespace UnityEngine
 		}
 	}
 
-	public static partial class QualitySettings
+	public static class QualitySettings
 	{
 		public static int vSyncCount { get; set; }
 	}
 
-	public static partial class Resources
+	public static class Resources
 	{
 		/// <summary>The inactive template that the host registered under that name.</summary>
 		public static Object Load(string path) { return Engine.LoadPrefab(path); }
 	}
 
-	public partial class YieldInstruction { }
+	public class YieldInstruction { }
 
-	public sealed partial class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float seconds;
 
@@ -158,14 +140,14 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed partial class SerializeField : Attribute { }
+	public sealed class SerializeField : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed partial class RangeAttribute : Attribute
+	public sealed class RangeAttribute : Attribute
 	{
 		public RangeAttribute(float min, float max) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed partial class ExecuteInEditMode : Attribute { }
+	public sealed class ExecuteInEditMode : Attribute { }
 }

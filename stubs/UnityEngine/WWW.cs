@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's WWW download: there is no network, so only the social account's picture URL is answered (by the Facebook stand-in).
 namespace UnityEngine
 {
-	public partial class WWW
+	public class WWW
 	{
 		public readonly string url;
 		public readonly Texture2D texture;

@@ -214,10 +214,13 @@ namespace Game.Tests
 		[Fact]
 		public void ARunLeftOfSporesThatSurviveTheirFirstDoseEndsTheClear()
 		{
-			Level(2, "gg", "GGGG....");
+			// the pill's g ends a run of green viruses that turn spores, its b a run of blue ones that die
+			Level(2, "gb", "GGGG....", ".....B..", ".....B..", ".....B..");
 			string screen = Drop("bb", "tap Right");
 			Assert.Contains("Pills: 17\n", screen);
-			Assert.EndsWith("****....\n", screen);
+			Assert.Contains("Score 450\n", screen);
+			Assert.Equal(2, (int)Record().comboSize);
+			Assert.Equal("****....\n........", Bottom(screen, 4).Substring(0, 17));
 		}
 
 		[Fact]

@@ -36,7 +36,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GridOpensOnTheHighestUnlockedChapterElseTheLastPlayedOne()
+		public void GridOpensOnTheLastPlayedChapterElseTheHighestUnlockedOne()
 		{
 			Start();
 			for (int level = 1; level <= 5; level++) Saved(level, 400, 1);
@@ -158,6 +158,7 @@ namespace Game.Tests
 			Saved(1, 500, 1);
 			ToGrid();
 			PlayerGameData.instance.StartNewGame(2);
+			PlayerGameData.instance.GetLevelDataList().GetOrAddLevelData(2).stars = 3;
 			Assert.Contains("== Title ==", Do("tap Exit", "wait 1"));
 			Assert.Null(PlayerGameData.instance.GetCurrentLevelData());
 			Assert.Equal(2, PlayerGameData.instance.GetLevelDataList().GetUnlockedLevel());
