@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's FB: one account (from a test or a JSON file) that signs in, answers Graph paths, and records posts and app requests.
+// Stand-in for the Facebook SDK's FB: one account (from a test or a JSON file) that signs in, answers Graph paths, and records and prints posts and app requests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,6 +70,7 @@ public static class FB
 		string id = UserId + "_" + (Posts.Count + 1);
 		if (IsLoggedIn) Posts.Add(new Dictionary<string, object> { { "id", id }, { "from", UserId }, { "toId", toId }, { "link", link },
 			{ "linkName", linkName }, { "linkCaption", linkCaption }, { "linkDescription", linkDescription }, { "picture", picture } });
+		if (IsLoggedIn) Console.WriteLine("Facebook post: \"" + linkName + "\", \"" + linkCaption + "\", \"" + linkDescription + "\", " + link);
 		if (callback != null) callback(IsLoggedIn ? Reply(new Dictionary<string, object> { { "id", id } }) : Error("The user is not signed in", 102));
 	}
 
@@ -81,6 +82,8 @@ public static class FB
 		foreach (Dictionary<string, object> friend in List("friends")) friends.Add((string)friend["id"]);
 		string request = (Requests.Count + 1000000001).ToString();
 		if (IsLoggedIn && friends.Count > 0) Requests.Add(new Dictionary<string, object> { { "request", request }, { "from", UserId }, { "to", friends }, { "message", message }, { "title", title } });
+		if (IsLoggedIn) Console.WriteLine(friends.Count == 0 ? "Facebook request cancelled: nobody to ask"
+			: "Facebook request: \"" + message + "\" to " + string.Join(", ", friends));
 		if (callback != null) callback(!IsLoggedIn ? Error("The user is not signed in", 102) : Reply(friends.Count == 0
 			? new Dictionary<string, object> { { "cancelled", true } } : new Dictionary<string, object> { { "request", request }, { "to", friends } }));
 	}
