@@ -68,9 +68,11 @@ public static class FB
 		string linkDescription = "", string picture = "", FacebookDelegate callback = null)
 	{
 		string id = UserId + "_" + (Posts.Count + 1);
-		if (IsLoggedIn) Posts.Add(new Dictionary<string, object> { { "id", id }, { "from", UserId }, { "toId", toId }, { "link", link },
-			{ "linkName", linkName }, { "linkCaption", linkCaption }, { "linkDescription", linkDescription }, { "picture", picture } });
-		if (IsLoggedIn) Console.WriteLine("Facebook post: \"" + linkName + "\", \"" + linkCaption + "\", \"" + linkDescription + "\", " + link);
+		if (IsLoggedIn) {
+			Posts.Add(new Dictionary<string, object> { { "id", id }, { "from", UserId }, { "toId", toId }, { "link", link },
+				{ "linkName", linkName }, { "linkCaption", linkCaption }, { "linkDescription", linkDescription }, { "picture", picture } });
+			Console.WriteLine("Facebook post: \"" + linkName + "\", \"" + linkCaption + "\", \"" + linkDescription + "\", " + link);
+		}
 		if (callback != null) callback(IsLoggedIn ? Reply(new Dictionary<string, object> { { "id", id } }) : Error("The user is not signed in", 102));
 	}
 
