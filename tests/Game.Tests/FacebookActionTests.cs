@@ -102,15 +102,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SignedOutWarnsAndSendsNoEventButTheAccessTokenFails()
+		public void SignedOutWarnsAndSendsFailed()
 		{
 			Start();
 			FB.SetAccount(Account);
-			foreach (string action in new[] { "FirstName", "LastName", "Gender", "Locale", "Link", "Email", "Birthday", "AgeRange", "AllPublicProfile",
-				"Score", "LeaderBoard", "MultiScore_IdToHashTable", "MultiFriendsToHashTable" }) {
+			string[] actions = { "FirstName", "LastName", "Gender", "Locale", "Link", "Email", "Birthday", "AgeRange", "AllPublicProfile",
+				"Score", "LeaderBoard", "MultiScore_IdToHashTable", "MultiFriendsToHashTable" };
+			for (int i = 0; i < actions.Length; i++) {
 				StringWriter log = new StringWriter();
 				Engine.Log = log;
-				Has(Fb("facebookGet" + action), "no event");
+				// The profile actions send failed; the score and friends actions send nothing.
+				Has(Fb("facebookGet" + actions[i]), i < 9 ? "event failed" : "no event");
 				Assert.Contains("Warning: ", log.ToString());
 			}
 			Has(Fb("facebookGetProfileImage"), "  userID = null", "  errorString = WWW Object is Null!", "no event");
@@ -123,13 +125,11 @@ namespace Game.Tests
 			// The service refuses the session: the sign-in's own profile request fails, the SDK stays signed in.
 			SignIn("{" + Profile + ",\"graph_error\":\"Session has been invalidated\"," + Friends + "}");
 			Assert.True(FB.IsLoggedIn);
-			foreach (string action in new[] { "Gender", "Locale", "Email", "Birthday", "AgeRange", "AllPublicProfile", "Score", "LeaderBoard" }) {
+			foreach (string action in new[] { "FirstName", "LastName", "Link", "Gender", "Locale", "Email", "Birthday", "AgeRange", "AllPublicProfile", "Score", "LeaderBoard" }) {
 				Has(Fb("facebookGet" + action), "event failed");
 			}
-			// The first three read their field from the error reply unchecked and throw before any event; MultiScore only logs the error.
-			foreach (string action in new[] { "FirstName", "LastName", "Link", "MultiScore_IdToHashTable" }) {
-				Has(Fb("facebookGet" + action), "no event");
-			}
+			// MultiScore only logs the error.
+			Has(Fb("facebookGetMultiScore_IdToHashTable"), "no event");
 			// No picture for the account: the download answers an error.
 			Has(Fb("facebookGetProfileImage"), "  storeTexture = null", "  errorString = Could not resolve host: no network", "event isError");
 		}
@@ -137,11 +137,15 @@ namespace Game.Tests
 		[Fact]
 		public void MissingFieldsAndAnEmptyScoresTable()
 		{
-			SignIn("{" + Profile + "," + Friends + ",\"scores\":[]}");
+			// No link, gender or locale: the user's permissions leave them out.
+			SignIn("{\"id\":\"100\",\"name\":\"Ann Lee\",\"first_name\":\"Ann\",\"last_name\":\"Lee\"," + Friends + ",\"scores\":[]}");
+			foreach (string action in new[] { "Link", "Gender", "Locale" }) {
+				Has(Fb("facebookGet" + action), "event failed");
+			}
 			Has(Fb("facebookGetEmail"), "  storeUserEmail = null", "event failed");
 			Has(Fb("facebookGetBirthday"), "  storeUserBirthday = null", "event failed");
 			Has(Fb("facebookGetAgeRange"), "  storeUserAgeRange = notSet", "  infoPreview = notSet", "event notSet");
-			Has(Fb("facebookGetAllPublicProfile"), "  storeAgeRange = notSet", "event success");
+			Has(Fb("facebookGetAllPublicProfile"), "  storeFirstname = Ann", "  storeLink = null", "  storeGender = null", "  storeAgeRange = notSet", "event success");
 			Has(Fb("facebookGetMultiScore_IdToHashTable"), "event failed");
 		}
 	}

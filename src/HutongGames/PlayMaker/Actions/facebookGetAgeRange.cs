@@ -39,6 +39,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("/me", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin isSetfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 			
 		}
@@ -51,6 +56,7 @@ namespace HutongGames.PlayMaker.Actions
 				Debug.Log ("Error Response:\n" + result.Error);
 				if (failed != null) {
 					Fsm.Event (failed);
+					return;
 				}
 			}
 			
@@ -79,11 +85,11 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event (notSet);
 				}
 			} else {
+				storeUserAgeRange.Value = ageRange;
+				infoPreview = ageRange;
 				if (isSet != null) {
 					Fsm.Event (isSet);
 				}
-				storeUserAgeRange.Value = ageRange;
-				infoPreview = ageRange;
 			}
 			
 			// Finish only when no event is assigned. Otherwise the fired event leaves the state.

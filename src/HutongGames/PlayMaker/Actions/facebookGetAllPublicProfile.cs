@@ -53,6 +53,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("/me", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 		}
 
@@ -73,23 +78,20 @@ namespace HutongGames.PlayMaker.Actions
 				}
 			} else {
 
-				// id, name, first_name, last_name, link, gender and locale must all be present in
-				// the response. Only age_range has a fallback.
+				// id and name are always in the response. A field that the user's permissions leave out
+				// is stored as null, and a missing age_range as "notSet".
 				storeID.Value = dict["id"].ToString();
 				storeUserName.Value = dict["name"].ToString();
-				storeFirstname.Value = dict["first_name"].ToString();
-				storeLastName.Value = dict["last_name"].ToString();
-				storeLink.Value = dict["link"].ToString();
-				storeGender.Value = dict["gender"].ToString();
-				storeLocale.Value = dict["locale"].ToString();
+				storeFirstname.Value = dict["first_name"] != null ? dict["first_name"].ToString() : null;
+				storeLastName.Value = dict["last_name"] != null ? dict["last_name"].ToString() : null;
+				storeLink.Value = dict["link"] != null ? dict["link"].ToString() : null;
+				storeGender.Value = dict["gender"] != null ? dict["gender"].ToString() : null;
+				storeLocale.Value = dict["locale"] != null ? dict["locale"].ToString() : null;
 				if(dict["age_range"] != null){
 					storeAgeRange.Value = dict["age_range"].ToString();
 				}else{
 					// This is the same "notSet" marker that facebookGetAgeRange writes.
 					storeAgeRange.Value = "notSet";
-				}
-				if (success != null) {
-					Fsm.Event (success);
 				}
 				// Built from the stored variables with one line per field, e.g. "ID: 123\nName: A
 				// B\n...".
@@ -102,6 +104,9 @@ namespace HutongGames.PlayMaker.Actions
 					"\nGender: " + storeGender.Value +
 					"\nLocale: " + storeLocale.Value +
 					"\nAge Range: " + storeAgeRange.Value;
+				if (success != null) {
+					Fsm.Event (success);
+				}
 			}
 			
 			// Finish only when neither event is assigned, so a fired event always decides the next

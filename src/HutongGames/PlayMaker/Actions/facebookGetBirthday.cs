@@ -32,6 +32,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("me/", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("Require Loggin successfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 			
 		}
@@ -46,11 +51,12 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			IDictionary dict = Json.Deserialize(response) as IDictionary;
 			
-			// A response without birthday fires failed here, or finishes the action when failed is
-			// unassigned.
+			// A response without birthday, an error reply included, fires failed here and ends the
+			// callback, or finishes the action when failed is unassigned.
 			if(dict["birthday"] == null){
 				if (failed != null){
 					Fsm.Event (failed);
+					return;
 				}else{
 					Finish();
 				}
@@ -71,14 +77,14 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event (failed);
 				}
 			} else {
-				if (success != null) {
-					Fsm.Event (success);
-				}
 				// Written only on the success path, so a failed lookup leaves the variable's
 				// previous value.
 				storeUserBirthday.Value = birthday;
 				infoPreview = birthday;
 				Debug.Log("birthday" +birthday);
+				if (success != null) {
+					Fsm.Event (success);
+				}
 			}
 			
 			if (success == null && failed == null) {

@@ -34,6 +34,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("me/", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 			
 		}
@@ -50,11 +55,12 @@ namespace HutongGames.PlayMaker.Actions
 			
 			IDictionary dict = Json.Deserialize(response) as IDictionary;
 			
-			// A response without email fires failed here, or finishes the action when failed is
-			// unassigned.
+			// A response without email, an error reply included, fires failed here and ends the
+			// callback, or finishes the action when failed is unassigned.
 			if(dict["email"] == null){
 				if (failed != null){
 					Fsm.Event (failed);
+					return;
 				}else{
 					Finish();
 				}
@@ -75,13 +81,13 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event (failed);
 				}
 			} else {
-				if (success != null) {
-					Fsm.Event (success);
-				}
 				// Written only on the success path, so a failed lookup leaves the variable's
 				// previous value.
 				storeUserEmail.Value = email;
 				infoPreview = email;
+				if (success != null) {
+					Fsm.Event (success);
+				}
 			}
 			
 			if (success == null && failed == null) {

@@ -35,6 +35,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("/me", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 		}
 		
@@ -45,9 +50,10 @@ namespace HutongGames.PlayMaker.Actions
 			
 			if (result.Error != null) {
 				response = result.Text;
-				// On an error result, failed is fired here before any parsing.
+				// On an error result, failed is fired here and the reply is not parsed.
 				if (failed != null){
 					Fsm.Event(failed);
+					return;
 				}
 			} else {
 				response = result.Text;		
@@ -55,8 +61,11 @@ namespace HutongGames.PlayMaker.Actions
 			
 			IDictionary dict = Json.Deserialize(response) as IDictionary;
 			
-			// The key must be present in the response, because this line reads it without a check.
-			gender = dict["gender"].ToString();
+			// A missing key reads as null through IDictionary, and text that does not parse gives
+			// a null dict. Both leave gender null.
+			if (dict != null && dict["gender"] != null) {
+				gender = dict["gender"].ToString();
+			}
 			
 			if (result.Error != null) {
 				Debug.Log ("Error Response:\n" + result.Error);
@@ -69,13 +78,13 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event (failed);
 				}
 			} else {
-				if (success != null) {
-					Fsm.Event (success);
-				}
 				// Written only on the success path, so a failed lookup leaves the variable's
 				// previous value.
 				storeUserGender.Value = gender;
 				infoPreview = gender;
+				if (success != null) {
+					Fsm.Event (success);
+				}
 			}
 			
 			if (success == null && failed == null) {

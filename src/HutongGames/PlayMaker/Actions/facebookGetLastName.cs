@@ -34,6 +34,11 @@ namespace HutongGames.PlayMaker.Actions
 				FB.API("/me", Facebook.HttpMethod.GET, parseUserInfo, null);
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+				if (failed != null){
+					Fsm.Event (failed);
+				}else{
+					Finish();
+				}
 			}
 			
 		}
@@ -51,8 +56,11 @@ namespace HutongGames.PlayMaker.Actions
 			IDictionary dict = Json.Deserialize(response) as IDictionary;
 			
 			
-			// The key must be present in the response, because this line reads it without a check.
-			lastName = dict["last_name"].ToString();	
+			// A missing key reads as null through IDictionary, and text that does not parse gives
+			// a null dict. Both leave lastName null.
+			if (dict != null && dict["last_name"] != null) {
+				lastName = dict["last_name"].ToString();
+			}
 			
 			
 			// An error result takes precedence over the parsed value. Success needs both no error
@@ -68,13 +76,13 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event (failed);
 				}
 			} else {
-				if (success != null) {
-					Fsm.Event (success);
-				}
 				// Written only on the success path, so a failed lookup leaves the variable's
 				// previous value.
 				storeUserLastName.Value = lastName;
 				infoPreview = lastName;
+				if (success != null) {
+					Fsm.Event (success);
+				}
 			}
 			
 			if (success == null && failed == null) {

@@ -37,8 +37,9 @@ namespace HutongGames.PlayMaker.Actions
 	
 		public override void OnEnter()
 		{
-			// With a null ID the action neither finishes nor starts a download, so OnUpdate sets
-			// the error text and finishes on the next frame.
+			// With a null ID the action neither finishes nor starts a download, and keeps no earlier
+			// one, so OnUpdate sets the error text and finishes on the next frame.
+			wwwObject = null;
 			if(userID.Value == null)
 				return;
             url = s1 + s2 + userID.Value + s3;
