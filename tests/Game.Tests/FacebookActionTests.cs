@@ -106,13 +106,11 @@ namespace Game.Tests
 		{
 			Start();
 			FB.SetAccount(Account);
-			string[] actions = { "FirstName", "LastName", "Gender", "Locale", "Link", "Email", "Birthday", "AgeRange", "AllPublicProfile",
-				"Score", "LeaderBoard", "MultiScore_IdToHashTable", "MultiFriendsToHashTable" };
-			for (int i = 0; i < actions.Length; i++) {
+			foreach (string action in new[] { "FirstName", "LastName", "Gender", "Locale", "Link", "Email", "Birthday", "AgeRange", "AllPublicProfile",
+				"Score", "LeaderBoard", "MultiScore_IdToHashTable", "MultiFriendsToHashTable" }) {
 				StringWriter log = new StringWriter();
 				Engine.Log = log;
-				// The profile actions send failed; the score and friends actions send nothing.
-				Has(Fb("facebookGet" + actions[i]), i < 9 ? "event failed" : "no event");
+				Has(Fb("facebookGet" + action), "event failed");
 				Assert.Contains("Warning: ", log.ToString());
 			}
 			Has(Fb("facebookGetProfileImage"), "  userID = null", "  errorString = WWW Object is Null!", "no event");
@@ -125,11 +123,10 @@ namespace Game.Tests
 			// The service refuses the session: the sign-in's own profile request fails, the SDK stays signed in.
 			SignIn("{" + Profile + ",\"graph_error\":\"Session has been invalidated\"," + Friends + "}");
 			Assert.True(FB.IsLoggedIn);
-			foreach (string action in new[] { "FirstName", "LastName", "Link", "Gender", "Locale", "Email", "Birthday", "AgeRange", "AllPublicProfile", "Score", "LeaderBoard" }) {
+			foreach (string action in new[] { "FirstName", "LastName", "Link", "Gender", "Locale", "Email", "Birthday", "AgeRange", "AllPublicProfile", "Score", "LeaderBoard",
+				"MultiScore_IdToHashTable", "MultiFriendsToHashTable" }) {
 				Has(Fb("facebookGet" + action), "event failed");
 			}
-			// MultiScore only logs the error.
-			Has(Fb("facebookGetMultiScore_IdToHashTable"), "no event");
 			// No picture for the account: the download answers an error.
 			Has(Fb("facebookGetProfileImage"), "  storeTexture = null", "  errorString = Could not resolve host: no network", "event isError");
 		}
@@ -147,6 +144,22 @@ namespace Game.Tests
 			Has(Fb("facebookGetAgeRange"), "  storeUserAgeRange = notSet", "  infoPreview = notSet", "event notSet");
 			Has(Fb("facebookGetAllPublicProfile"), "  storeFirstname = Ann", "  storeLink = null", "  storeGender = null", "  storeAgeRange = notSet", "event success");
 			Has(Fb("facebookGetMultiScore_IdToHashTable"), "event failed");
+			Has(Fb("facebookGetScore"), "  storeScore = 0", "event failed");
+		}
+
+		[Fact]
+		public void TiedScoresAndSharedFirstNamesKeepOneEntryAndMeIsFoundWithoutFriends()
+		{
+			// Bob and Bo share a first name; Bob's score ties with mine.
+			SignIn("{" + Profile + ",\"friends\":[{\"id\":\"200\",\"name\":\"Bob Ray\",\"first_name\":\"Bob\"},{\"id\":\"300\",\"name\":\"Bo Dee\",\"first_name\":\"Bob\"}],"
+				+ "\"scores\":[{\"user\":{\"id\":\"200\",\"name\":\"Bob Ray\"},\"score\":900},{\"user\":{\"id\":\"100\",\"name\":\"Ann Lee\"},\"score\":900}]}");
+			string board = Fb("facebookGetLeaderBoard");
+			Has(board, "event success");
+			Assert.Equal(1, board.Split("hashTable[").Length - 1);
+			Has(Fb("facebookGetMultiFriendsToHashTable"), "  hashTable[Bob] = 300", "event success");
+			ResetStatics();
+			SignIn("{" + Profile + ",\"friends\":[],\"scores\":[{\"user\":{\"id\":\"100\",\"name\":\"Ann Lee\"},\"score\":1500}]}");
+			Has(Fb("facebookGetLeaderBoard"), "  meInList = True", "  hashTable[1500] = ME", "event success");
 		}
 	}
 }

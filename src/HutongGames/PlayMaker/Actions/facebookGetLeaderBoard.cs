@@ -77,6 +77,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			}else{
 				Debug.LogWarning ("This action only can be called after Loggin successfully");	
+				Fsm.Event(failed);
 			}
 		}
 		
@@ -101,9 +102,9 @@ namespace HutongGames.PlayMaker.Actions
 				// checkMeInList cast each key to string.
 				entry["score"] = scoreInt.ToString();
 				
-				// Keys are scores, so each score can appear only once. Hashtable.Add throws on a
-				// repeated key.
-				theHasTable.hashTable.Add(entry["score"], userId );
+				// Keys are scores, so each score can appear only once: a repeated score, or a table
+				// filled by an earlier run, keeps the last user written.
+				theHasTable.hashTable[entry["score"]] = userId;
 			}
 			
 			fillNameIn();
@@ -133,6 +134,7 @@ namespace HutongGames.PlayMaker.Actions
 			if (result.Error != null)
 			{
 				Debug.Log("FAILED");
+				Fsm.Event(failed);
 				return;
 			}
 			
@@ -151,7 +153,8 @@ namespace HutongGames.PlayMaker.Actions
 				replaceValue(findWhat,userDict["first_name"]);
 			}
 			
-			Fsm.Event (success);
+			// Relabels the signed-in user's entry and sends success.
+			checkMeInList();
 		}
 		
 		
@@ -167,7 +170,6 @@ namespace HutongGames.PlayMaker.Actions
 					break;
 				}
 			}
-			checkMeInList();
 		}
 		
 		void checkMeInList(){

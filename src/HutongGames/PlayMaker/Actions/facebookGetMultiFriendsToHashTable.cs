@@ -41,17 +41,19 @@ namespace HutongGames.PlayMaker.Actions
 			if(FB.IsLoggedIn)
 			{
 				theHasTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
-				// Only the signed-in branch sends a request, so when signed out neither event
-				// fires and the state waits.
+				retried = false;
+				// Only the signed-in branch sends a request; signed out, failed is sent.
 				FB.API ("/me?fields=id,first_name,friends.limit("+ numberOfFriends.Value +").fields(first_name,id)", HttpMethod.GET, APICallback, null);
 			}
 			else 
 			{
 				UnityEngine.Debug.LogWarning ("This action only can be called after Loggin successfully");
+				Fsm.Event (failed);
 			}
 		}
 
 		static List<object> friends = null;
+		bool retried;
 
 		void APICallback (FBResult result)
 		{
@@ -60,8 +62,13 @@ namespace HutongGames.PlayMaker.Actions
 			if (result.Error != null) {
 				Util.LogError (result.Error);
 				
-				// On error the request is sent again with a limit of 100 and the same callback, so
-				// a call that keeps failing keeps retrying and never sends the failed event.
+				// On a first error the request is sent again once, with a limit of 100 and the same
+				// callback; a second error sends the failed event.
+				if (retried) {
+					Fsm.Event (failed);
+					return;
+				}
+				retried = true;
 				FB.API ("/me?fields=id,first_name,friends.limit(100).fields(first_name,id)", HttpMethod.GET, APICallback, null);
 				return;
 			}
@@ -77,10 +84,9 @@ namespace HutongGames.PlayMaker.Actions
 				friend ["id"] = (string) temp ["id"];
 				friend ["first_name"] = (string) temp["first_name"];
 
-				// Add throws on a key that is already there, so two friends with the same first
-				// name, or running the action a second time on the same table, stop the loop
-				// before any event fires.
-				theHasTable.hashTable.Add(friend["first_name"], friend["id"]);
+				// Keys are first names: of two friends with the same first name, or a table filled
+				// by an earlier run, the last id written is kept.
+				theHasTable.hashTable[friend["first_name"]] = friend["id"];
 			}
 
 			// Errors have returned above, so only success can be sent here.

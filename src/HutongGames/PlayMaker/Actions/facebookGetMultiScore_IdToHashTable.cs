@@ -45,6 +45,7 @@ namespace HutongGames.PlayMaker.Actions
 			else 
 			{
 				UnityEngine.Debug.LogWarning ("This action only can be called after Loggin successfully");
+				Fsm.Event (failed);
 			}
 		}
 
@@ -56,9 +57,10 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			Util.Log ("ScoresCallback");
 			
-			// An error returns without sending either event, so the state does not move on.
+			// An error sends failed.
 			if (result.Error != null) {
 				Util.LogError (result.Error);
+				Fsm.Event (failed);
 				return;
 			}
 			
@@ -79,9 +81,8 @@ namespace HutongGames.PlayMaker.Actions
 				int num = getScoreFromEntry (utf8);
 				utf8 ["score"] = num.ToString ();
 				
-				// Add throws on an ID already present, so running twice on the same table fails
-				// partway through.
-				theHasTable.hashTable.Add (username, utf8 ["score"]);
+				// A second run on the same table writes each ID's score over the earlier one.
+				theHasTable.hashTable[username] = utf8 ["score"];
 				
 			}
 			

@@ -35,6 +35,7 @@ namespace HutongGames.PlayMaker.Actions
 			else 
 			{
 				UnityEngine.Debug.LogWarning ("This action only can be called after Loggin successfully");
+				Fsm.Event (failed);
 			}
 		}
 		
@@ -71,8 +72,12 @@ namespace HutongGames.PlayMaker.Actions
 			System.Collections.Generic.List<System.Object> scoreCheck = new System.Collections.Generic.List<System.Object> ();
 			scoreCheck = (System.Collections.Generic.List<System.Object>)dict ["data"];
 			
-			// An empty data list, such as when the user has no score yet, throws here and neither
-			// event fires.
+			// An empty data list, such as when the user has no score yet, sends failed.
+			if (scoreCheck.Count == 0)
+			{
+				Fsm.Event (failed);
+				return;
+			}
 			System.Collections.Generic.Dictionary<string, object> scoreChild = (System.Collections.Generic.Dictionary<string, object>)scoreCheck [0];
 			
 			// The score is turned into text and parsed, so a value that is not a whole number in
