@@ -175,6 +175,7 @@ public class LeaderboardPanel : MonoBehaviour {
 	public void ClickInviteButton() {
 		AnalyticsManager.instance.Clicked(MyEnums.Scene.Levels, MyEnums.TrackedButton.FacebookInvite);
 		if(!FB.IsLoggedIn) {
+			OnlineServicesManager.instance.LoginFacebook();
 			SetUIActive(false);
 			AnalyticsManager.instance.Clicked(MyEnums.Scene.Levels, MyEnums.TrackedButton.FacebookLogin);
 		} else {

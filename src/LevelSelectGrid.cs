@@ -61,6 +61,8 @@ public class LevelSelectGrid : MonoBehaviour {
 	
     public void ShowChapter(int chapter) {
         chapterNum = chapter;
+        // Marked initialized so that Init does not replace the requested chapter.
+        isInitialized = true;
         this.RefreshUI();
     }
 
@@ -83,7 +85,9 @@ public class LevelSelectGrid : MonoBehaviour {
     }
 
 	public void RefreshUI() {
-		StartCoroutine(RefreshCo());
+		// A refresh still waiting its frame is stopped, so only one fills the grid.
+		StopCoroutine("RefreshCo");
+		StartCoroutine("RefreshCo");
     }
 
 	private IEnumerator RefreshCo() {

@@ -20,7 +20,7 @@ public class LevelsChapter5 : Limited
 	/// This value is an in-chapter index compared against LevelInChapter, not a global level
 	/// number.
 	/// </summary>
-	private static int COMBO_TARGET_LEVEL = 29;
+	private static int COMBO_TARGET_LEVEL = 4;
 	private static int COMBO_TARGET = 5;
 	
 	private int LevelInChapter

@@ -186,6 +186,7 @@ public class ParseHelper {
       }
       else if (cloudCall.IsCanceled) {
         DebugUtils.Log("ParseHelper.GetLevelLeaderboard: Cloud Code CANCELLED");
+        callback(null, true);
       }
       else if (cloudCall.IsCompleted) {
         DebugUtils.Log("ParseHelper.GetLevelLeaderboard: Cloud Code COMPLETED");
@@ -250,6 +251,7 @@ public class ParseHelper {
       }
       else if (cloudCall.IsCanceled) {
         DebugUtils.Log("ParseHelper.GetFriendGameData: Cloud Code CANCELLED");
+        callback(null, true);
       }
       else if (cloudCall.IsCompleted) {
         DebugUtils.Log("ParseHelper.GetFriendGameData: Cloud Code COMPLETED");

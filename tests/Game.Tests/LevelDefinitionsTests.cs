@@ -47,6 +47,7 @@ namespace Game.Tests
 			Assert.Equal("Perform 2 combos for 3 stars", LevelDefinitions.GetNextTarget(5, 2));
 			Assert.Equal("Kill 24 viruses &\nMax out the combo meter", LevelDefinitions.GetLevelDescription(9));
 			Assert.Equal("Perform 2 combos for 2 stars", LevelDefinitions.GetNextTarget(9, 1));
+			Assert.Equal("Kill 35 viruses &\nMax out the combo meter", LevelDefinitions.GetLevelDescription(29));
 			Assert.Null(LevelDefinitions.GetNextTarget(1, 3));
 			Assert.Null(LevelDefinitions.GetNextTarget(9, 3));
 		}
