@@ -161,13 +161,13 @@ public class LeaderboardPanel : MonoBehaviour {
 
 	public void SetUIActive( bool isActive ) {
 		// enable/disable colliders
-		for (int j1 = 0, listcount1 = this.GetComponentsInChildren<Collider2D>().Length; j1 < listcount1; ++j1) {
-			this.gameObject.GetComponentsInChildren<Collider2D>()[j1].enabled = isActive;
+		foreach (Collider2D col in this.gameObject.GetComponentsInChildren<Collider2D>()) {
+			col.enabled = isActive;
 		}
 		// switch to normal state
 		if (isActive){
-			for (int i1 = 0, listcount1 = this.gameObject.GetComponentsInChildren<UIButton>().Length; i1 < listcount1; ++i1) {
-				this.gameObject.GetComponentsInChildren<UIButton>()[i1].SetState(UIButtonColor.State.Normal, false);
+			foreach (UIButton button in this.gameObject.GetComponentsInChildren<UIButton>()) {
+				button.SetState(UIButtonColor.State.Normal, false);
 			}
 		}
 	}
