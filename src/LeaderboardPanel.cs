@@ -103,7 +103,7 @@ public class LeaderboardPanel : MonoBehaviour {
 						StartCoroutine(ParseHelper.GetLevelLeaderboard(this.levelNum, friendlist, LevelLeaderboardCallback));
 					} else {
 						// load overall leaderboard
-						StartCoroutine(ParseHelper.GetFriendLeaderboardData(friendlist, LeadboardCallback));
+						StartCoroutine(ParseHelper.GetFriendLeaderboardData(friendlist, LeaderboardCallback));
 					}
 				}
 			});
@@ -146,7 +146,7 @@ public class LeaderboardPanel : MonoBehaviour {
 	//
 	// Called when Parse returns friend's leaderboard
 	//
-	public void LeadboardCallback(LeaderboardDataList newLeaderboardData, bool isError) {
+	public void LeaderboardCallback(LeaderboardDataList newLeaderboardData, bool isError) {
 		// Goes into the PlayerGameData cache that RefreshUI reads for the overall leaderboard.
 		PlayerGameData.instance.SetLeaderboardData(newLeaderboardData);
 		RefreshUI();

@@ -42,27 +42,27 @@ public class LevelDefinitions
         
         // Chapter prefabs are loaded by name "Chapter" plus its number, and the component type
         // must match the chapter below.
-        var levelInstance2 = (GameObject)GameObject.Instantiate(Resources.Load("Chapter" + chapter.ChapterNum));
+        var chapterInstance = (GameObject)GameObject.Instantiate(Resources.Load("Chapter" + chapter.ChapterNum));
 
         if (chapter.ChapterNum == 1)
         {
-            definition = levelInstance2.GetComponent<LevelsChapter1>();
+            definition = chapterInstance.GetComponent<LevelsChapter1>();
         }
         else if (chapter.ChapterNum == 2)
         {
-            definition = levelInstance2.GetComponent<LevelsChapter2>();
+            definition = chapterInstance.GetComponent<LevelsChapter2>();
         }
         else if (chapter.ChapterNum == 3)
         {
-            definition = levelInstance2.GetComponent<LevelsChapter3>();
+            definition = chapterInstance.GetComponent<LevelsChapter3>();
         }
         else if (chapter.ChapterNum == 4)
         {
-            definition = levelInstance2.GetComponent<LevelsChapter4>();
+            definition = chapterInstance.GetComponent<LevelsChapter4>();
         }
         else if (chapter.ChapterNum == 5)
         {
-            definition = levelInstance2.GetComponent<LevelsChapter5>();
+            definition = chapterInstance.GetComponent<LevelsChapter5>();
         }
         
         // For a chapter number outside 1-5 definition stays null and this line throws, so new

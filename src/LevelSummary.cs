@@ -74,13 +74,12 @@ public class LevelSummary : MonoBehaviour {
 		LevelData levelData = dataList.GetLevelData(levelNum);
 		LevelDataObscured lastGameData = PlayerGameData.instance.GetCurrentLevelData();
         LeaderboardEntry myOnlineEntry = null;
-        int score = 0;
+        int starCount = 0;
         int bestScore = 0;
 		if (levelData != null) {
-			// Holds the star count, not points; zero stars shows the next target instead of the
-			// best score.
-			score = levelData.stars;
-			stars.SetStarCount(score);
+			// Zero stars shows the next target instead of the best score.
+			starCount = levelData.stars;
+			stars.SetStarCount(starCount);
             myOnlineEntry = PlayerGameData.instance.GetMyLeaderboardEntry();
             // The shared leaderboard entry is given this level's best local score before being
             // passed to the leaderboard.
@@ -90,8 +89,8 @@ public class LevelSummary : MonoBehaviour {
 		else {
 			stars.SetStarCount(0);
 		}
-        if (score == 0) {
-            scoreLoginPanel.text = LevelDefinitions.GetNextTarget(levelNum, score);
+        if (starCount == 0) {
+            scoreLoginPanel.text = LevelDefinitions.GetNextTarget(levelNum, starCount);
         } else {
             scoreLoginPanel.text = string.Format("Your best score is {0:#,##0}", bestScore);
         }

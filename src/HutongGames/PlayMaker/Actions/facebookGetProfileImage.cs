@@ -31,9 +31,9 @@ namespace HutongGames.PlayMaker.Actions
 		[UIHint (UIHint.Description)]
 		public string url = "Require user ID";
 
-		private String s1 = "https";
-		private String s2 = "://graph.facebook.com/";
-		private String s3 = "/picture?type=large";
+		private String scheme = "https";
+		private String graphHost = "://graph.facebook.com/";
+		private String pictureQuery = "/picture?type=large";
 	
 		public override void OnEnter()
 		{
@@ -42,7 +42,7 @@ namespace HutongGames.PlayMaker.Actions
 			wwwObject = null;
 			if(userID.Value == null)
 				return;
-            url = s1 + s2 + userID.Value + s3;
+            url = scheme + graphHost + userID.Value + pictureQuery;
 			
 			// The URL always has the fixed parts around it, so this branch is not reached.
 			if (string.IsNullOrEmpty(url))
