@@ -27,7 +27,7 @@ namespace HutongGames.PlayMaker.Actions
 		[CheckForComponent(typeof(PlayMakerHashTableProxy))]
 		[RequiredField]
 		public FsmOwnerDefault theOwner;
-		private PlayMakerHashTableProxy theHasTable;
+		private PlayMakerHashTableProxy theHashTable;
 		[UIHint(UIHint.Variable)]
 		public FsmBool meInList;
 		
@@ -70,7 +70,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 				
 				//get Object
-				theHasTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
+				theHashTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
 				
 				// Handled in ScoresCallback, which then issues the friends request.
 				FB.API("/app/scores?fields=score,user.limit("+numberOfScores.Value+")", Facebook.HttpMethod.GET, ScoresCallback);
@@ -104,7 +104,7 @@ namespace HutongGames.PlayMaker.Actions
 				
 				// Keys are scores, so each score can appear only once: a repeated score, or a table
 				// filled by an earlier run, keeps the last user written.
-				theHasTable.hashTable[entry["score"]] = userId;
+				theHashTable.hashTable[entry["score"]] = userId;
 			}
 			
 			fillNameIn();
@@ -145,12 +145,8 @@ namespace HutongGames.PlayMaker.Actions
 			// first name.
 			int numEntries = Enumerable.Count(friends);
 			for (int i = 0; i < numEntries; i++){
-				var e = (Dictionary<string, object>)friends[i];    
-				var userDict = new Dictionary<string, string>();
-				userDict["id"] = (string) e["id"];
-				userDict["first_name"] = (string)e["first_name"];
-				string findWhat = userDict["id"];
-				replaceValue(findWhat,userDict["first_name"]);
+				var friend = (Dictionary<string, object>)friends[i];
+				replaceValue((string)friend["id"], (string)friend["first_name"]);
 			}
 			
 			// Relabels the signed-in user's entry and sends success.
@@ -159,21 +155,21 @@ namespace HutongGames.PlayMaker.Actions
 		
 		
 		void replaceValue(string findWhat, string replaceBy){
-			foreach (DictionaryEntry item in theHasTable.hashTable)
+			foreach (DictionaryEntry item in theHashTable.hashTable)
 			{
 				
 				if(item.Value.Equals(findWhat)){
 					string tempKey = (string)item.Key;
 					// The break right after this write is required. Changing a Hashtable
 					// invalidates its enumerator, so continuing the loop would throw.
-					theHasTable.hashTable[tempKey] = replaceBy;
+					theHashTable.hashTable[tempKey] = replaceBy;
 					break;
 				}
 			}
 		}
 		
 		void checkMeInList(){
-			foreach (DictionaryEntry item in theHasTable.hashTable)
+			foreach (DictionaryEntry item in theHashTable.hashTable)
 			{
 				
 				if(item.Value.Equals(FB.UserId)){
@@ -181,7 +177,7 @@ namespace HutongGames.PlayMaker.Actions
 					
 					// Same break rule as above. The signed-in user's entry is relabelled "ME", and
 					// meInList is set to true.
-					theHasTable.hashTable[tempKey] = "ME";
+					theHashTable.hashTable[tempKey] = "ME";
 					meInList.Value = true;
 					des3 = "YES";
 					break;

@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker.Actions
 		[RequiredField]
 		public FsmOwnerDefault theOwner;
 		
-		private PlayMakerHashTableProxy theHasTable;
+		private PlayMakerHashTableProxy theHashTable;
 
 		
 		[RequiredField]
@@ -40,7 +40,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if(FB.IsLoggedIn)
 			{
-				theHasTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
+				theHashTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
 				retried = false;
 				// Only the signed-in branch sends a request; signed out, failed is sent.
 				FB.API ("/me?fields=id,first_name,friends.limit("+ numberOfFriends.Value +").fields(first_name,id)", HttpMethod.GET, APICallback, null);
@@ -79,14 +79,11 @@ namespace HutongGames.PlayMaker.Actions
 			
 			for (int i = 0; i < num_friends; i++) 
 			{
-				Dictionary<string,object> temp = (Dictionary<string,object>) friends[i];			
-				Dictionary<string, string> friend = new Dictionary<string, string> ();
-				friend ["id"] = (string) temp ["id"];
-				friend ["first_name"] = (string) temp["first_name"];
+				Dictionary<string,object> friend = (Dictionary<string,object>) friends[i];
 
 				// Keys are first names: of two friends with the same first name, or a table filled
 				// by an earlier run, the last id written is kept.
-				theHasTable.hashTable[friend["first_name"]] = friend["id"];
+				theHashTable.hashTable[(string) friend["first_name"]] = (string) friend["id"];
 			}
 
 			// Errors have returned above, so only success can be sent here.

@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker.Actions
 		[CheckForComponentAttribute(typeof(PlayMakerHashTableProxy))]
 		public FsmOwnerDefault theOwner;
 		
-		private PlayMakerHashTableProxy theHasTable;
+		private PlayMakerHashTableProxy theHashTable;
 		
 		[ActionSection("EVENTS")]
 		[RequiredField]
@@ -39,7 +39,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if(FB.IsLoggedIn)
 			{
-				theHasTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
+				theHashTable = Fsm.GetOwnerDefaultTarget(theOwner).GetComponent<PlayMakerHashTableProxy>();
 				FB.API ("/app/scores?fields=score,user.limit(" + numberOfScores.Value + ")", HttpMethod.GET, ScoresCallback);
 			}
 			else 
@@ -70,26 +70,26 @@ namespace HutongGames.PlayMaker.Actions
 			
 			foreach (object o in objs) 
 			{
-				Dictionary<string,object> utf8 = (Dictionary<string,object>) o;
+				Dictionary<string,object> entry = (Dictionary<string,object>) o;
 				
-				Dictionary<string,object> user = (Dictionary<string,object>) utf8["user"];
+				Dictionary<string,object> user = (Dictionary<string,object>) entry["user"];
 
 				string username = (string) user["id"];
 				
 				// Convert.ToInt32 takes the boxed JSON number, e.g. 50, and becomes the string
 				// "50" for the table.
-				int num = getScoreFromEntry (utf8);
-				utf8 ["score"] = num.ToString ();
+				int score = getScoreFromEntry (entry);
+				entry ["score"] = score.ToString ();
 				
 				// A second run on the same table writes each ID's score over the earlier one.
-				theHasTable.hashTable[username] = utf8 ["score"];
+				theHashTable.hashTable[username] = entry ["score"];
 				
 			}
 			
 			
 			// Success only when the table has entries, which counts rows from earlier runs too; an
 			// empty result sends failed.
-			if(theHasTable.hashTable.Count > 0)
+			if(theHashTable.hashTable.Count > 0)
 			{
 				Fsm.Event (success);
 			}
@@ -100,8 +100,7 @@ namespace HutongGames.PlayMaker.Actions
 			else
 			{
 				Fsm.Event (failed);
-				var a = result.ToString ();
-				UnityEngine.Debug.Log (a);
+				UnityEngine.Debug.Log (result.ToString ());
 			}
 
 			

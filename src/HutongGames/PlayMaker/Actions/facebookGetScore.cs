@@ -69,8 +69,7 @@ namespace HutongGames.PlayMaker.Actions
 			// holds the score.
 			var dict = Json.Deserialize (result.Text) as System.Collections.Generic.Dictionary<string, object>;
 			
-			System.Collections.Generic.List<System.Object> scoreCheck = new System.Collections.Generic.List<System.Object> ();
-			scoreCheck = (System.Collections.Generic.List<System.Object>)dict ["data"];
+			System.Collections.Generic.List<System.Object> scoreCheck = (System.Collections.Generic.List<System.Object>)dict ["data"];
 			
 			// An empty data list, such as when the user has no score yet, sends failed.
 			if (scoreCheck.Count == 0)
