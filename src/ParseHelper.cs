@@ -8,10 +8,6 @@ using Parse;
 
 public class ParseHelper {
 
-    public ParseHelper () {
-
-    }
-
     /// <summary>
     /// Returns the current user's LeaderboardEntry, creating an unsaved one owned by the user when
     /// none is linked; the existing entry's FB_name is refreshed each call but FB_userid is only

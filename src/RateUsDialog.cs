@@ -7,9 +7,6 @@ public class RateUsDialog : MonoBehaviour {
   public GameObject androidRateButton;
   public LevelSelectDirector director;
 
-  public RateUsDialog () {
-  }
-
   void Start() {
     androidRateButton.SetActive(true);
     iosRateButton.SetActive(false);

@@ -174,7 +174,7 @@ public abstract class TrainingLevelAbstract : MonoBehaviour, ILevelDefinition
 	
 	public void ShowDialogMessage(string newText, string newButtonText, string newWindowTitle = null)
 	{
-		tutorialDialog.ShowDialogMessage(newText, newButtonText, newWindowTitle != null ? newWindowTitle : null);
+		tutorialDialog.ShowDialogMessage(newText, newButtonText, newWindowTitle);
 		
 		GameSceneDirector.instance.SetLevelText(string.Empty);
 	}
