@@ -98,7 +98,7 @@ public class Gameboard : MonoBehaviour
 	/// </summary>
 	public GameObject CreateAt(GameObject prefab, int column, int row)
 	{
-		GameObject item = (GameObject)Instantiate(prefab, transform);
+		GameObject item = Instantiate(prefab, transform);
 		item.transform.localPosition = new Vector3(column, row, 0f);
 		return item;
 	}

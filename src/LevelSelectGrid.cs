@@ -23,7 +23,7 @@ public class LevelSelectGrid : MonoBehaviour {
 
     void Awake() {
         sceneDirector = FindObjectOfType<LevelSelectDirector>();
-        chapterNum = 1;
+        chapterNum = ChapterDefinitions.FIRST_CHAPTER;
         comingSoon.SetActive(false);
 
         isInitialized = false;
@@ -48,7 +48,7 @@ public class LevelSelectGrid : MonoBehaviour {
             chapterNum = chapterForLevel.ChapterNum;
         }
         else {
-            chapterNum = 1;
+            chapterNum = ChapterDefinitions.FIRST_CHAPTER;
         }
 
         isInitialized = true;
